@@ -1,0 +1,269 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.U2D;
+
+/// <summary>
+/// Static sprite caches filled from sprite atlases under Resources. Most loaders use
+/// Dictionary.Add, so each is meant to run once; a second call throws on the duplicate keys.
+/// </summary>
+public static class ResManager
+{
+    //箱子图片资源
+    public static Dictionary<string, Sprite> boxesRes = new Dictionary<string, Sprite>();
+    //背景图片资源
+    public static Dictionary<string, Sprite> backgroundsRes = new Dictionary<string, Sprite>();
+    //机器图片资源
+    public static Dictionary<string, Sprite> machinesRes = new Dictionary<string, Sprite>();
+    //原料图片资源
+    public static Dictionary<string, Sprite> materialsRes = new Dictionary<string, Sprite>();
+    //未解锁图片资源
+    public static Dictionary<string, Sprite> masksRes = new Dictionary<string, Sprite>();
+
+    //投资者图片资源
+    public static Dictionary<string, Dictionary<string, Sprite>> investorRes = new Dictionary<string, Dictionary<string, Sprite>>();
+
+    // Worker Panel
+    public static Dictionary<string, Sprite> workerRes = new Dictionary<string, Sprite>();
+    public static Dictionary<string, Sprite> directorRes = new Dictionary<string, Sprite>();
+    
+    //特效图片资源  特效名称  特效数量
+    private static Dictionary<string, int> effectDic = new Dictionary<string, int>()
+    {
+        {"TransferRobot",3 },
+        {"StarEffect",9}
+    };
+    public static Dictionary<string, Sprite> effectRes = new Dictionary<string, Sprite>();
+
+    //Scene图片资源
+    public static Dictionary<string, Sprite> sceneRes = new Dictionary<string, Sprite>();
+
+    //Scene地区图片资源
+    public static Dictionary<string, Sprite> outerRes = new Dictionary<string, Sprite>();
+
+    //改变场景的按钮
+    public static Dictionary<string, Sprite> uiRes = new Dictionary<string, Sprite>();
+
+    //商城界面资源控制
+    public static SpriteAtlas ShopAtlas;
+
+    //称号界面资源
+    public static Dictionary<string, Sprite> titleRes = new Dictionary<string, Sprite>();
+
+    public static SpriteAtlas titleAtlas;
+
+    public static SpriteAtlas langaugeAtlas;
+
+    //资源分配-员工
+    public static void LoadPeople()
+    {
+        // LoadUI is part of this group, so calling LoadUI on its own after this would add
+        // duplicate keys and throw.
+        LoadInvestor();
+        LoadWorkers();
+        LoadDirectors();
+        LoadUI();
+    }
+
+    //资源分配-其他
+    public static void LoadOther()
+    {
+        LoadEffect();
+        LoadTitles();
+        LoadShopRes();
+    }
+
+    //资源分配-工厂
+    public static void LoadFactories()
+    {
+        //UI
+        List<Dictionary<string, string>> productPipelineDataList = GameData.getRecords("ProductPipeline");
+        SpriteAtlas atlasUI = Resources.Load<SpriteAtlas>("SpriteAtlas/Materials");
+        for (int i = 0; i < productPipelineDataList.Count; i++)
+        {
+            Dictionary<string, string> item = productPipelineDataList[i];
+
+            string material = item["Material"];
+            string unlockMask = item["UnlockMask"];
+            for (int j = 1; j <= 2; j++)
+            {
+                // Pipelines can share a material or mask, so these two dictionaries skip keys
+                // already present, unlike the rest of the loaders.
+                if (!materialsRes.ContainsKey(material + j))
+                {
+                    materialsRes.Add(material + j, atlasUI.GetSprite(material + j));
+                }
+            }
+            if (!masksRes.ContainsKey(unlockMask))
+            {
+                masksRes.Add(unlockMask, atlasUI.GetSprite(unlockMask));
+            }
+        }
+
+        //factory
+        SpriteAtlas atlasFactory = Resources.Load<SpriteAtlas>("SpriteAtlas/Factories");
+        // Six factory slots, each with its box and machine sprite.
+        for (int i = 1; i <= 6; i++)
+        {
+            string str = "Box" + i;
+            boxesRes.Add(str, atlasFactory.GetSprite(str));
+
+            string str2 = "Machine" + i;
+            machinesRes.Add(str2, atlasFactory.GetSprite(str2));
+        }
+
+        // Starts at 0, so backgrounds are bg0 to bg6, seven in all, one more than boxes and
+        // machines.
+        for (int j = 0; j <= 6; j++)
+        {
+            string str3 = "bg" + j;
+            backgroundsRes.Add(str3, atlasFactory.GetSprite(str3));
+        }
+    }
+
+    //加载投资者资源包
+    private static void LoadInvestor()
+    {
+        List<Dictionary<string, string>> records = GameData.getRecords("Investor");
+        SpriteAtlas atlas = Resources.Load<SpriteAtlas>("SpriteAtlas/Investor");
+
+        for (int i = 0; i < records.Count; i++)
+        {
+            Dictionary<string, Sprite> temp_Sprites = new Dictionary<string, Sprite>();
+            for (int j = 1; j <= 5; j++)
+            {
+                string str = records[i]["Res"] + "_" + j;
+                temp_Sprites.Add(str, atlas.GetSprite(str));
+            }
+            // Keyed by investor ID; each inner dictionary holds the Res name with suffixes _1 to
+            // _5.
+            investorRes.Add(records[i]["ID"], temp_Sprites);
+        }
+    }
+	//加载员工资源包
+    private static void LoadWorkers()
+    {
+        SpriteAtlas atlas = Resources.Load<SpriteAtlas>("SpriteAtlas/Workers");
+        for (int i = 1; i <= 14; i++)
+        {
+            string str = "Worker" + i;
+            workerRes.Add(str, atlas.GetSprite(str));
+
+            string str2 = "WorkerHead" + i;
+            workerRes.Add(str2, atlas.GetSprite(str2));
+
+            string str3 = "WorkerSmallHead" + i;
+            workerRes.Add(str3, atlas.GetSprite(str3));
+        }
+
+        SpriteAtlas atlas2 = Resources.Load<SpriteAtlas>("SpriteAtlas/Directors");
+        // Director sprites also go into workerRes, not directorRes, so callers look them up there.
+        for (int i = 1; i <= 12; i++)
+        {
+            string str = "Director" + i;
+            workerRes.Add(str, atlas2.GetSprite(str));
+
+            string str2 = "DirectorHead" + i;
+            workerRes.Add(str2, atlas2.GetSprite(str2));
+
+            string str3 = "DirectorSmallHead" + i;
+            workerRes.Add(str3, atlas2.GetSprite(str3));
+        }
+
+        for (int i = 1; i <= 4; i++)
+        {
+            string str = "LvBack" + i;
+            // Taken from the Workers atlas, not the Directors one.
+            workerRes.Add(str, atlas.GetSprite(str));
+        }
+    }
+	//加载商业顾问资源包
+    private static void LoadDirectors()
+    {
+    }
+    //加载特效资源包
+    private static void LoadEffect()
+    {
+        SpriteAtlas atlas = Resources.Load<SpriteAtlas>("SpriteAtlas/Effect");
+        foreach (KeyValuePair<string, int> item in effectDic)
+        {
+            for (int i = 1; i <= item.Value; i++)
+            {
+                string key = item.Key + i;
+                effectRes.Add(key, atlas.GetSprite(key));
+            }
+        }
+    }
+
+    /// <summary>
+    /// 加载场景UI资源
+    /// </summary>
+    public static void LoadScene(string cityID)
+    {
+        //清空旧资源并释放未使用的资源
+        sceneRes.Clear();
+        outerRes.Clear();
+        // The maps are cleared first so the previous city's sprites are no longer referenced and
+        // can be freed by the unload.
+        Resources.UnloadUnusedAssets();
+        SpriteAtlas atlas = Resources.Load<SpriteAtlas>("SpriteAtlas/Scene/Scene" + cityID);
+        // Scene_Change_ runs 0..3 while Outer_ runs 1..3.
+        for (int i = 0; i < 4; i++)
+        {
+            string str = "Scene_Change_" + i;
+            sceneRes.Add(str, atlas.GetSprite(str));
+        }
+        for (int i = 1; i <= 3; i++)
+        {
+            string str = "Outer_" + i;
+            outerRes.Add(str, atlas.GetSprite(str));
+        }
+    }
+
+    public static void LoadUI()
+    {
+        SpriteAtlas atlas = Resources.Load<SpriteAtlas>("SpriteAtlas/ChangeUI");
+        // Assumes every sprite in this atlas is named ChangeFactoryUI_n; the three
+        // WorkerSmallHeadBack sprites below count toward spriteCount too, so extra names are
+        // looked up and any missing one is stored as null.
+        for (int i = 1; i <= atlas.spriteCount; i++)
+        {
+            string str = "ChangeFactoryUI_" + i;
+            uiRes.Add(str, atlas.GetSprite(str));
+        }
+        for (int i = 1; i <= 3; i++)
+        {
+            string str = "WorkerSmallHeadBack" + i;
+            uiRes.Add(str, atlas.GetSprite(str));
+        }
+    }
+
+    //初始化商城资源
+    public static void LoadShopRes()
+    {
+        ShopAtlas = Resources.Load<SpriteAtlas>("SpriteAtlas/Shop");
+    }
+
+    public static Sprite LoadShopSprite(string resName)
+    {
+        // Throws if LoadShopRes has not run yet.
+        return ShopAtlas.GetSprite(resName);
+    }
+
+    //初始化称号界面
+    public static void LoadTitles()
+    {
+        titleAtlas = Resources.Load<SpriteAtlas>("SpriteAtlas/Titles");
+    }
+
+    public static void LoadLangauge()
+    {
+        // Atlas is chosen by the saved language name, so a language without a matching atlas
+        // folder leaves langaugeAtlas null.
+        langaugeAtlas = Resources.Load<SpriteAtlas>("SpriteAtlas/Language/"+Esoterica.GameSave.Instance().saveData.Language);
+    }
+
+    public static Sprite LoadLangaugeSprite(string name)
+    {
+        return langaugeAtlas.GetSprite(name);
+    }
+}
