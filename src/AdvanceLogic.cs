@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using STATUS;
 using UnityEngine;
 /// <summary>
 /// 提升逻辑

@@ -65,7 +65,7 @@ public class EventManager
 	/// eventData[0] is the event name. The remaining items are passed on to the callback as its
 	/// arguments.
 	/// </summary>
-	public void Dispatch(object[] eventData)
+	public void Dispatch(params object[] eventData)
 	{
 		lock (this) {
 			_eventArr.Add (eventData);

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using frame8.Logic.Misc.Other.Extensions;
 using frame8.Logic.Misc.Visual.UI.MonoBehaviours;
 using frame8.Logic.Misc.Visual.UI.ScrollRectItemsAdapter;
-using complete_adapters_examples.examples.common.scripts;
 using System.Collections.Generic;
 using DG.Tweening;
 using PathologicalGames;

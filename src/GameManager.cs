@@ -20,6 +20,14 @@ public class GameManager : MonoBehaviour
 
     void Start () {
         InitGA();
+        InitFirebase();
+        InitAdmob();
+        InitFacebook();
+        InitAppsflyer();
+        InitUMeng();
+        ResManager.LoadPeople();
+        ResManager.LoadOther();
+        ResManager.LoadFactories();
         Player.Instance().IsGetRewardTime();
 	}
 	

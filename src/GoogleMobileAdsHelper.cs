@@ -131,7 +131,7 @@ public class GoogleMobileAdsHelper : MonoBehaviour
         /// 显示插屏广告
         /// </summary>
         /// <param name="handleClosed"></param>
-        public void ShowInterstitial(Action handleClosed)
+        public void ShowInterstitial(Action handleClosed = null)
         {
             // The callback is stored only when the ad actually shows, so handleClosed never runs
             // if nothing was loaded. This needs Start to have created interstitialAd first.
@@ -231,7 +231,7 @@ public class GoogleMobileAdsHelper : MonoBehaviour
 			this.rewardBasedVideo.LoadAd(this.CreateAdRequest(), this.videoID);
 		}
 
-		public void ShowRewardBasedVideo(Action handleRewarded, Action handleOpened)
+		public void ShowRewardBasedVideo(Action handleRewarded, Action handleOpened = null)
 		{
 			// handleRewarded runs only from the rewarded event. If the user closes before earning
 			// the reward, only handleOpened will have run.

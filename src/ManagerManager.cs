@@ -165,7 +165,7 @@ public class ManagerManager
             List<DirectorData> directorList = _directorsByStage[stageId];
             for (int i = 0; i < directorList.Count; i++)
             {
-                PipelineBaseData stage = StageManager.Instance().GetStage(stageId);
+                ProductPipeline stage = StageManager.Instance().GetStage(stageId);
                 stage.AddManager(directorList[i]);
                 if (OnAddManager != null)
                 {
@@ -394,7 +394,7 @@ public class ManagerManager
                 stageId = CityManager.Instance().GetActiveCity().GetStage((manager as DirectorData).currentStageIndex).id;
                 break;
         }
-        PipelineBaseData stage = StageManager.Instance().GetStage(stageId);
+        ProductPipeline stage = StageManager.Instance().GetStage(stageId);
         OnManagerMoneyReady(stage.index, manager);
     }
 }

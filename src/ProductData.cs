@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Esoterica;
 /// <summary>
 /// One shop row from the Shop table, stored as strings with enums parsed from their names.
 /// </summary>

@@ -259,7 +259,7 @@ public static class ResManager
     {
         // Atlas is chosen by the saved language name, so a language without a matching atlas
         // folder leaves langaugeAtlas null.
-        langaugeAtlas = Resources.Load<SpriteAtlas>("SpriteAtlas/Language/"+Esoterica.GameSave.Instance().saveData.Language);
+        langaugeAtlas = Resources.Load<SpriteAtlas>("SpriteAtlas/Language/"+GameSave.Instance().saveData.Language);
     }
 
     public static Sprite LoadLangaugeSprite(string name)

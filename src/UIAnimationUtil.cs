@@ -113,7 +113,7 @@ public static class UIAnimationUtil{
 
 	}
 	
-	public static void SetAlpha(Transform transform, float alpha){
+	public static void SetAlpha(this Transform transform, float alpha){
 		Color col = transform.GetComponent<Image>().color;
 		col.a = alpha;
 		transform.GetComponent<Image>().color = col;

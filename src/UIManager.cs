@@ -168,7 +168,7 @@ public class UIManager
 		ui.transform.SetParent (tipLayer.transform, false);
 	}
 
-	public void Open(string name, object[] args = null)
+	public void Open(string name, params object[] args)
 	{
 		BaseUI ui = _createUI (name);
 		if (ui == null) {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Esoterica;
 
 //员工面板类
 public class WorkerPanel : BaseUI
