@@ -15,6 +15,11 @@ public sealed class GameHarness : IDisposable
 {
     public readonly string DataPath;
 
+    /// <summary>Boots a game whose save file holds the given data (edited from a new save).</summary>
+    public GameHarness(Action<NewSaveData> save) : this(path => WriteSave(path, save))
+    {
+    }
+
     public GameHarness(Action<string> prepare = null)
     {
         ResetStatics();
@@ -35,9 +40,44 @@ public sealed class GameHarness : IDisposable
         Scenes.Boot();
     }
 
-    public string Run(string command)
+    /// <summary>Runs the player's commands, one after another, and returns what they print.</summary>
+    public string Run(params string[] commands)
     {
-        return Commands.Run(command);
+        string output = "";
+        foreach (string command in commands) output += Commands.Run(command);
+        return output;
+    }
+
+    /// <summary>Waits until the main screen is up (scene "Game" with UIMain open).</summary>
+    public UIMain Main()
+    {
+        for (int i = 0; i < 600 && (Engine.ActiveScene != "Game" || UIMain.instance == null); i++) Engine.Frame();
+        Wait(1);
+        return UIMain.instance;
+    }
+
+    public CityData City
+    {
+        get { return CityManager.Instance().GetActiveCity(); }
+    }
+
+    public NewSaveData SaveData
+    {
+        get { return GameSave.Instance().saveData; }
+    }
+
+    /// <summary>The panel of that name when it is open, else null.</summary>
+    public T Panel<T>(string name) where T : BaseUI
+    {
+        BaseUI panel = UIManager.Instance().GetPanel(name);
+        return panel != null && panel.gameObject.activeInHierarchy ? panel as T : null;
+    }
+
+    public static void WriteSave(string dataPath, Action<NewSaveData> edit)
+    {
+        NewSaveData data = new NewSaveData();
+        edit(data);
+        File.WriteAllText(Path.Combine(dataPath, "GameSave", "newsave.json"), Newtonsoft.Json.JsonConvert.SerializeObject(data));
     }
 
     public void Wait(float seconds)

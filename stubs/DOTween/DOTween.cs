@@ -71,7 +71,7 @@ namespace DG.Tweening
             Tweens.Remove(t);
         }
 
-        /// <summary>The playing root tweens whose target is the given object.</summary>
+        /// <summary>The live tweens, not nested in a sequence, whose target is the given object.</summary>
         internal static Tween[] ByTarget(object target)
         {
             return Tweens.FindAll(t => ReferenceEquals(t.target, target)).ToArray();
@@ -198,28 +198,44 @@ namespace DG.Tweening
             if (delayElapsed < delay)
             {
                 delayElapsed += dt;
-                if (delayElapsed < delay - 1e-5f) return;
+                if (delayElapsed < delay - 1e-4) return;
                 dt = (float)Math.Max(0, delayElapsed - delay);
                 delayElapsed = delay;
             }
             if (!playedOnce)
             {
                 playedOnce = true;
-                if (!startedUp)
-                {
-                    startedUp = true;
-                    Startup();
-                }
+                Begin();
                 if (!Fire(onStart) || !Fire(onPlay)) return;
             }
-            double to = elapsed + dt;
-            if (duration > 0)
+            MoveTo(Snap(elapsed + dt), true);
+        }
+
+        /// <summary>Frame times add up with rounding errors: a loop end, or a time marked inside the
+        /// loop, within 1e-4 s counts as reached.</summary>
+        double Snap(double to)
+        {
+            if (duration <= 0) return to;
+            double n = Math.Round(to / duration);
+            if (Math.Abs(to - n * duration) < 1e-4) return n * duration;
+            double loopStart = Math.Floor(to / duration) * duration;
+            foreach (float mark in Marks())
             {
-                // Frame times add up with rounding errors; a loop end within 1e-4 s counts as reached.
-                double n = Math.Round(to / duration);
-                if (n > 0 && Math.Abs(to - n * duration) < 1e-4) to = n * duration;
+                if (Math.Abs(to - loopStart - mark) < 1e-4) return loopStart + mark;
             }
-            MoveTo(to, true);
+            return to;
+        }
+
+        internal virtual IEnumerable<float> Marks()
+        {
+            yield break;
+        }
+
+        void Begin()
+        {
+            if (startedUp) return;
+            startedUp = true;
+            Startup();
         }
 
         /// <summary>Moves to the time 'to' after the delay, loops included. Without callbacks (Goto,
@@ -227,11 +243,7 @@ namespace DG.Tweening
         internal void MoveTo(double to, bool callbacks)
         {
             int v = version;
-            if (!startedUp)
-            {
-                startedUp = true;
-                Startup();
-            }
+            Begin();
             double full = FullDuration;
             if (to > full) to = full;
             double from = elapsed;
@@ -374,6 +386,15 @@ namespace DG.Tweening
         {
         }
 
+        internal override IEnumerable<float> Marks()
+        {
+            foreach (Item item in items)
+            {
+                yield return item.time;
+                if (item.tween != null) yield return item.time + item.tween.delay + (float)item.tween.FullDuration;
+            }
+        }
+
         internal override void ApplySegment(int k, float a, float b, bool callbacks, bool newLoop)
         {
             int v = version;
@@ -382,7 +403,8 @@ namespace DG.Tweening
             {
                 if (item.callback != null)
                 {
-                    bool due = item.time >= a && (item.time < b || b >= duration);
+                    // Due when passed in (a, b]; a callback at 0 once the loop has begun to run.
+                    bool due = item.time <= b && (item.time > a || (item.time == 0 && a == 0 && (b > 0 || duration <= 0)));
                     if (callbacks && due && !Fire(item.callback)) return;
                 }
                 else if (b >= item.time + item.tween.delay)
