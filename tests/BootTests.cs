@@ -19,4 +19,17 @@ public class BootTests
             Assert.Empty(Engine.Exceptions);
         }
     }
+
+    [Fact]
+    public void AButtonClickPlaysItsSoundFromThePool()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            game.Main();
+            game.Run("click HistoryBtn");
+            Assert.Equal("Click", AudioSource.Played[AudioSource.Played.Count - 1]);
+            Transform sound = SoundManager.instance.soundPool.transform.Find("Sound");
+            Assert.Equal("Click", sound.GetComponent<AudioSource>().clip.name);
+        }
+    }
 }
