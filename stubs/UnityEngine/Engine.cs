@@ -430,7 +430,7 @@ namespace UnityEngine
         {
             Time.frameCount++;
             Time.deltaTime = FrameTime;
-            Time.time += FrameTime;
+            Time.elapsed += 1.0 / 60;
             RunStarts();
             RunInvokes();
             RunMessage("Update");

@@ -46,8 +46,15 @@ namespace UnityEngine
 
     public static class Time
     {
+        internal static double elapsed;
+
         public static float deltaTime { get; internal set; }
-        public static float time { get; internal set; }
+
+        public static float time
+        {
+            get { return (float)elapsed; }
+        }
+
         public static int frameCount { get; internal set; }
         public static float timeScale = 1f;
 
