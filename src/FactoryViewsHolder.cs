@@ -1259,6 +1259,9 @@ public class FactoryViewsHolder : BaseItemViewsHolder
     public void UnlockFactory()
     {
         HideUnlockPanel();
+        StartInputPipeline();
+        StartOutputPipeline();
+        UpdateManagers();
 
         lockdoorSequence.Restart(true, -1);
 
