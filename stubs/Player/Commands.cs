@@ -22,7 +22,11 @@ public static class Commands
                 case "press":
                     string down = Pointer(words[1], typeof(IPointerDownHandler), h => ((IPointerDownHandler)h).OnPointerDown(Event(h)));
                     if (words.Length > 2) Engine.Run(Number(words[2]));
-                    return down + Pointer(words[1], typeof(IPointerUpHandler), h => ((IPointerUpHandler)h).OnPointerUp(Event(h)));
+                    string up = Pointer(words[1], typeof(IPointerUpHandler), h => ((IPointerUpHandler)h).OnPointerUp(Event(h)));
+                    // As Unity's input module, a release over the pressed object is also its click.
+                    GameObject pressed = Resolve(words[1]);
+                    if (pressed == null || Handler(pressed, typeof(IPointerClickHandler)) == null) return down + up;
+                    return down + up + Pointer(words[1], typeof(IPointerClickHandler), h => ((IPointerClickHandler)h).OnPointerClick(Event(h)));
                 case "drag":
                     return Drag(words[1], Number(words[2]), Number(words[3]));
                 case "wait":

@@ -1,7 +1,7 @@
 // Stand-in for Unity's player: it boots the game (Scenes), runs the frame loop and reads typed
 // commands on standard input, one a line, until end of input:
 //   click PATH          a pointer click on the active object (Button, Toggle or IPointerClickHandler)
-//   press PATH [SEC]    pointer down, held for SEC seconds (default none), and up
+//   press PATH [SEC]    pointer down, held for SEC seconds (default none), up, and the click of the release
 //   drag PATH DX DY     begin, drag and end, moved by DX, DY
 //   wait SECONDS        runs frames of 1/60 s
 //   screen              prints the active objects under UICanvas: texts, buttons, toggles, sprites
