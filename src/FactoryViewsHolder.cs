@@ -1132,7 +1132,7 @@ public class FactoryViewsHolder : BaseItemViewsHolder
             // Income per second of this factory: price times boxes per cycle, divided by cycle
             // length. For example, 100 * 3 / 6 = 50.
             double time = data.GetProducePrice() * data.childLevel / data.GetProductInterval();
-            double mony = manager.GetMoney(time) * data.GetMoneyPlus();
+            double mony = manager.GetMoney(time * data.GetMoneyPlus());
             Transform tManager = managerTransformList[manager.type][manager.Id];
 
             tManager.Find("Bubble").gameObject.SetActive(false);

@@ -146,12 +146,13 @@ public class ManagerManager
             {
                 switch (director.stageType)
                 {
-                    case DirectorStageType.One:
+                    case DirectorStageType.SpecialLast:
                         AddDirectorByStage(director.stages, director);
                         break;
                     case DirectorStageType.Global:
                         break;
                 }
+                director.Start();
             }
         }
     }

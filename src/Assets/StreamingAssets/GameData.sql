@@ -195,7 +195,7 @@ INSERT INTO Worker (ID, Name, Res, HeadRes, SmallHeadRes, ProductPipeline, Money
 CREATE TABLE Director (ID TEXT, "On" TEXT, Name TEXT, Des TEXT, Res TEXT, HeadRes TEXT, SmallHeadRes TEXT, HeadBg TEXT, Stars TEXT, StageType TEXT, Function TEXT, Global TEXT, Price TEXT, Stage TEXT, Param1 TEXT, Param2 TEXT, Param3 TEXT);
 INSERT INTO Director (ID, "On", Name, Des, Res, HeadRes, SmallHeadRes, HeadBg, Stars, StageType, Function, Global, Price, Stage, Param1, Param2, Param3) VALUES
 ('101', '1', '331', '341', 'Director1', 'DirectorHead1', 'DirectorSmallHead1', '1', '1', 'SpecialLast', 'SpeedUp', '', '30', '1|2|3', '0.5', '', ''),
-('102', '1', '332', '342', 'Director2', 'DirectorHead2', 'DirectorSmallHead2', '2', '2', 'Stage', 'SpeedUp', '', '80', '4|5|6|7', '1', '', ''),
+('102', '1', '332', '342', 'Director2', 'DirectorHead2', 'DirectorSmallHead2', '2', '2', 'SpecialLast', 'SpeedUp', '', '80', '4|5|6|7', '1', '', ''),
 ('103', '1', '333', '343', 'Director3', 'DirectorHead3', 'DirectorSmallHead3', '2', '2', 'SpecialLast', 'WorkerMoneyPlus', '', '50', '1|2|3|4|5', '0.5', '', ''),
 ('104', '1', '334', '344', 'Director4', 'DirectorHead4', 'DirectorSmallHead4', '3', '3', 'SpecialLast', 'WorkerMoneyIntervalReduce', '', '100', '1|2|3|4|5|6|7|8|9|10', '2', '', ''),
 ('105', '1', '335', '345', 'Director5', 'DirectorHead5', 'DirectorSmallHead5', '3', '3', 'SpecialLast', 'SpeedUp', '', '120', '11|12|13|14|15', '0.8', '', ''),
