@@ -287,6 +287,7 @@ public class ShopManager
                     // Dictionary.Add throws if this director is already saved; the catch swallows
                     // it, so DirectorUpdateEvent is not raised then.
                     directorList.Add(list[i].Id, temp);
+                    ManagerManager.Instance().AddManager(list[i]);
                     list[i].Start();
                     break;
                 }

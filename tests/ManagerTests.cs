@@ -1,0 +1,267 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Workers and directors (WorkerPanel), and VIP (VipPanel).</summary>
+public class ManagerTests
+{
+    /// <summary>A save of city 1 at the given level and money, with stages 1..n at the given levels.</summary>
+    private static Action<NewSaveData> Progress(int level, double money, int diamonds, params int[] stageLevels)
+    {
+        return save =>
+        {
+            save.City["1"] = new Dictionary<string, object> {
+                { "money", money }, { "level", level }, { "experience", 0.0 }, { "leaveTime", DateTime.Now },
+                { "unlockVideo", 0 }, { "resetQuantity", 0 } };
+            for (int i = 0; i < stageLevels.Length; i++)
+            {
+                save.ProductList[(i + 1).ToString()] = new Dictionary<string, object> { { "level", stageLevels[i] }, { "advance", 1 } };
+            }
+            save.Diamond = diamonds;
+            save.CurrentCity = "1";
+            save.LastLogout = DateTime.Now;
+        };
+    }
+
+    private static ProductPipeline Stage(string id)
+    {
+        return StageManager.Instance().GetStage(id);
+    }
+
+    private static bool OnStage(string stageId, ManagerType type, string managerId)
+    {
+        Dictionary<ManagerType, Dictionary<string, ManagerData>> list = Stage(stageId).managerList;
+        return list.ContainsKey(type) && list[type].ContainsKey(managerId);
+    }
+
+    private static bool Active(string path)
+    {
+        GameObject go = Commands.Resolve(path);
+        return go != null && go.activeInHierarchy;
+    }
+
+    /// <summary>
+    /// The refusals open WarningPanel, which this branch does not build yet (its class waits for
+    /// ShopPanel): opening it may throw there, and nothing else may.
+    /// </summary>
+    private static void NoExceptionsButFromTheWarningPanel()
+    {
+        Assert.All(Engine.Exceptions, e => Assert.Contains("UIManager._createUI", e));
+    }
+
+    [Fact]
+    public void WorkerIsHiredWithMoneyUpgradedByVideoAndItsBubbleIsCollected()
+    {
+        using (GameHarness game = new GameHarness(Progress(5, 100000, 0, 10, 5, 1)))
+        {
+            game.Main();
+            game.Run("click ManagerToggle");
+            Assert.NotNull(game.Panel<WorkerPanel>("WorkerPanel"));
+
+            // The last card is the dearest worker: worker 3 of stage 3 (11000).
+            game.Run("click WorkerPanel/workerSria/content/itemPrefab/upgradeBtn");
+            WorkerData worker = ManagerManager.Instance().GetWorker("3");
+            Assert.Equal(1, worker.level);
+            Assert.Equal(89000, game.City.data.money, 0);
+            Assert.Equal(1L, Convert.ToInt64(game.SaveData.WorkerList["3"]["level"]));
+
+            game.Run("click WorkerPanel/workerSria/content/itemPrefab/watchAdsBtn", "wait 1");
+            Assert.Equal(2, worker.level);
+            Assert.Equal(1.5f, Stage("3").GetTimeScale());
+
+            game.Run("click WorkerPanel/closeBtn");
+            string screen = game.Run("screen");
+            Assert.Contains("FactoryManagerHead <WorkerSmallHead3>", screen);
+            Assert.Contains("ManagerText \"+50%\"", screen);
+
+            game.Wait(11);
+            Assert.True(worker.isMoneyReady);
+            Assert.True(Active("Bubble"));
+            double before = game.City.data.money;
+            game.Run("click Bubble");
+            Assert.False(worker.isMoneyReady);
+            Assert.False(Active("Bubble"));
+            Assert.True(game.City.data.money >= before + 10 * Stage("3").GetProducePrice() / Stage("3").GetProductInterval() - 1);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void DirectorBoughtWithDiamondsShowsOnItsStagesAndWorksAfterARestart()
+    {
+        using (GameHarness game = new GameHarness(Progress(7, 1000000, 500, 10, 5, 1)))
+        {
+            game.Main();
+            game.Run("click ManagerToggle", "click DirectorToggle");
+            Assert.False(Active("WorkerPanel/workerSria"));
+
+            // The last row is director 107: stages 1-10 three times as fast, 300 diamonds.
+            game.Run("click DiamondBtn");
+            Assert.Equal(200, Player.Instance().Diamond);
+            Assert.True(ManagerManager.Instance().HasDirector("107"));
+            Assert.Equal(3f, Stage("1").GetTimeScale());
+            Assert.Equal(3f, Stage("3").GetTimeScale());
+            game.Run("click WorkerPanel/closeBtn");
+            Assert.Contains("FactoryManagerHead <DirectorSmallHead7>", game.Run("screen"));
+
+            game.Run("focus off");
+            game.Restart();
+            game.Main();
+            Assert.True(OnStage("2", ManagerType.Director, "107"));
+            Assert.Equal(3f, Stage("2").GetTimeScale());
+            Assert.Contains("ManagerText \"+200%\"", game.Run("screen"));
+
+            // A stage unlocked later gets the owned director too.
+            game.Run("click UnlockBtn");
+            Assert.False(Stage("4").IsLocked());
+            Assert.True(OnStage("4", ManagerType.Director, "107"));
+            Assert.Equal(3f, Stage("4").GetTimeScale());
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void OwnedWorkerDirectorsHalveTheIntervalAndRaiseTheBubbleMoney()
+    {
+        using (GameHarness game = new GameHarness(save =>
+        {
+            Progress(5, 1000, 0, 10)(save);
+            save.WorkerList["1"] = new Dictionary<string, object> { { "level", 1 } };
+            save.DirectorList["103"] = new Dictionary<string, object>();
+            save.DirectorList["104"] = new Dictionary<string, object>();
+        }))
+        {
+            game.Main();
+            WorkerData worker = ManagerManager.Instance().GetWorker("1");
+            // Interval 10 s, halved by director 104.
+            game.Wait(5);
+            Assert.True(worker.isMoneyReady);
+
+            double perSecond = Stage("1").GetProducePrice() * Stage("1").childLevel / Stage("1").GetProductInterval();
+            double before = game.City.data.money;
+            game.Run("click Bubble");
+            // Worker 1 brings 10 s of its stage's income, and director 103 adds half of it.
+            Assert.Equal(before + perSecond * 10 * 1.5, game.City.data.money, 3);
+            Assert.Contains("FadeText \"+$" + StringUtil.MoneyFormat(perSecond * 10 * 1.5) + "\"", game.Run("screen"));
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void DirectorBoughtInTheStoreJoinsItsStagesAtOnce()
+    {
+        using (GameHarness game = new GameHarness(Progress(5, 1000, 0, 10, 5)))
+        {
+            game.Main();
+            UnityPurchasing.ApprovePurchasesInTests = true;
+            try
+            {
+                Purchaser.instance.BuyProductID("director_turbo");
+            }
+            finally
+            {
+                UnityPurchasing.ApprovePurchasesInTests = false;
+            }
+            Assert.True(ManagerManager.Instance().HasDirector("107"));
+            Assert.True(OnStage("1", ManagerType.Director, "107"));
+            Assert.Equal(3f, Stage("2").GetTimeScale());
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void WorkersAndDirectorsAreRefusedWithoutLevelMoneyOrDiamonds()
+    {
+        using (GameHarness game = new GameHarness(Progress(4, 1000, 0, 10)))
+        {
+            game.Main();
+            game.Run("click ManagerToggle");
+            Assert.Null(game.Panel<WorkerPanel>("WorkerPanel"));
+        }
+        using (GameHarness game = new GameHarness(Progress(5, 60, 10, 10)))
+        {
+            game.Main();
+            game.Run("click ManagerToggle");
+            // Worker 31 costs 100: not enough money.
+            game.Run("click WorkerPanel/workerSria/content/itemPrefab/upgradeBtn");
+            Assert.Equal(0, ManagerManager.Instance().GetWorker("31").level);
+            Assert.False(game.SaveData.WorkerList.ContainsKey("31"));
+
+            game.Run("click DirectorToggle", "click DiamondBtn");
+            Assert.Equal(10, Player.Instance().Diamond);
+            Assert.Empty(game.SaveData.DirectorList);
+            NoExceptionsButFromTheWarningPanel();
+        }
+    }
+
+    [Fact]
+    public void VipSubscriptionAnswersUnpaid()
+    {
+        using (GameHarness game = new GameHarness(Progress(6, 1000, 0, 10)))
+        {
+            game.Main();
+            game.Run("click VIP");
+            Assert.NotNull(game.Panel<VipPanel>("VipPanel"));
+            game.Run("click subScriptionsBtn", "wait 1");
+            Assert.False(Player.Instance().VIP);
+            Assert.False(game.SaveData.IsVIP);
+            Assert.True(Active("VipPanel/subScriptionsBtn"));
+            Assert.False(Active("VipPanel/drawDiamondBtn"));
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void ApprovedVipDrawsDiamondsOnceADayAndBringsTheVipDirectors()
+    {
+        using (GameHarness game = new GameHarness(Progress(6, 1000, 0, 10, 5, 1)))
+        {
+            game.Main();
+            game.Run("click VIP");
+            UnityPurchasing.ApprovePurchasesInTests = true;
+            try
+            {
+                game.Run("click subScriptionsBtn");
+            }
+            finally
+            {
+                UnityPurchasing.ApprovePurchasesInTests = false;
+            }
+            Assert.True(Player.Instance().VIP);
+            Assert.True(game.SaveData.IsVIP);
+            Assert.True(Active("VipPanel/drawDiamondBtn"));
+            Assert.False(Active("VipPanel/mask"));
+
+            game.Run("click drawDiamondBtn", "wait 1");
+            Assert.Equal(10, Player.Instance().Diamond);
+            Assert.True(Active("VipPanel/mask"));
+            game.Run("click drawDiamondBtn", "wait 1");
+            Assert.Equal(10, Player.Instance().Diamond);
+
+            // The VIP directors roam the unlocked stages; 9998 pays 30 s of city income every 60 s.
+            DirectorData vip = null;
+            for (int i = 1; i <= 3; i++)
+            {
+                if (OnStage(i.ToString(), ManagerType.Director, "9998")) vip = (DirectorData)Stage(i.ToString()).managerList[ManagerType.Director]["9998"];
+            }
+            Assert.NotNull(vip);
+            game.Wait(61);
+            Assert.True(vip.isMoneyReady);
+            double before = game.City.data.money;
+            double expected = 30 * game.City.GetMoneyPerSec();
+            game.Run("click Bubble");
+            Assert.False(vip.isMoneyReady);
+            Assert.Equal(before + expected, game.City.data.money, 3);
+
+            // The next day the diamonds can be drawn again.
+            game.SaveData.LastLogout = DateTime.Now.AddDays(-1);
+            game.Wait(61);
+            game.Run("click VIP", "click drawDiamondBtn", "wait 1");
+            Assert.Equal(20, Player.Instance().Diamond);
+            NoExceptionsButFromTheWarningPanel();
+        }
+    }
+}
