@@ -137,7 +137,8 @@ public class DirectorData : ManagerData
 
     /// <summary>
     /// This is a one-shot timer: after moneyInterval seconds it flags the money as ready and
-    /// notifies the manager. Auto-kill is off so that GetMoney can Restart it after each
+    /// notifies the manager when the director is at a stage; otherwise its bubble shows when it
+    /// next joins one. Auto-kill is off so that GetMoney can Restart it after each
     /// collection.
     /// </summary>
     DG.Tweening.Sequence InitStartMoneySequence()
@@ -147,7 +148,8 @@ public class DirectorData : ManagerData
         seq.AppendCallback(() =>
         {
             isMoneyReady = true;
-            ManagerManager.Instance().ManagerMoneyReady(this);
+            if (currentStageIndex > -1)
+                ManagerManager.Instance().ManagerMoneyReady(this);
         });
         seq.SetAutoKill(false);
         seq.Pause();

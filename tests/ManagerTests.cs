@@ -264,4 +264,32 @@ public class ManagerTests
             NoExceptionsButFromTheWarningPanel();
         }
     }
+
+    [Fact]
+    public void VipDirectorsReadyWithNoOpenStageKeepTheirMoneyForTheNextStage()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            game.Main();
+            UnityPurchasing.ApprovePurchasesInTests = true;
+            try
+            {
+                Purchaser.instance.BuyProductID("vip_weekly");
+            }
+            finally
+            {
+                UnityPurchasing.ApprovePurchasesInTests = false;
+            }
+            // No stage is open when 9998 is ready at 60 s.
+            game.Wait(61);
+            Assert.Empty(Engine.Exceptions);
+
+            game.Run("click UnlockBtn", "wait 30");
+            Assert.True(OnStage("1", ManagerType.Director, "9998"));
+            double before = game.City.data.money;
+            game.Run("click Bubble");
+            Assert.True(game.City.data.money > before);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
 }
