@@ -42,15 +42,6 @@ public class ManagerTests
         return go != null && go.activeInHierarchy;
     }
 
-    /// <summary>
-    /// The refusals open WarningPanel, which this branch does not build yet (its class waits for
-    /// ShopPanel): opening it may throw there, and nothing else may.
-    /// </summary>
-    private static void NoExceptionsButFromTheWarningPanel()
-    {
-        Assert.All(Engine.Exceptions, e => Assert.Contains("UIManager._createUI", e));
-    }
-
     [Fact]
     public void WorkerIsHiredWithMoneyUpgradedByVideoAndItsBubbleIsCollected()
     {
@@ -192,7 +183,8 @@ public class ManagerTests
             game.Run("click DirectorToggle", "click DiamondBtn");
             Assert.Equal(10, Player.Instance().Diamond);
             Assert.Empty(game.SaveData.DirectorList);
-            NoExceptionsButFromTheWarningPanel();
+            Assert.NotNull(game.Panel<WarningPanel>("WarningPanel"));
+            Assert.Empty(Engine.Exceptions);
         }
     }
 
@@ -260,7 +252,7 @@ public class ManagerTests
             game.Wait(61);
             game.Run("click VIP", "click drawDiamondBtn", "wait 1");
             Assert.Equal(20, Player.Instance().Diamond);
-            NoExceptionsButFromTheWarningPanel();
+            Assert.Empty(Engine.Exceptions);
         }
     }
 
