@@ -357,6 +357,7 @@ public class CityData
             level = 1,
             experience = 0,
             leaveTime = DateTime.Now,
+            resetQuantity = data.resetQuantity,
             unlockVideo = 0
         };
         var cityDataStr = JsonConvert.SerializeObject(data);

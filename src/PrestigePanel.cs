@@ -456,7 +456,7 @@ public class PrestigePanel : BaseUI
             if (Player.Instance().ConsumeDiamond(DiamondConfig.resetConsumeDiamond))
             {
                 FacebookAppEvent.DiamondConsume(DiamondConsumeType.Prestige, null);
-                // The medal total is replaced, not added to. The multiplier is floored, so 7
+                // The medals are added to the total (SetMedal adds). The multiplier is floored, so 7
                 // medals at 1.1 give 7.
                 int setMedalCount = Mathf.FloorToInt(m_ResetMedal * addRate);
                 Player.Instance().SetMedal(setMedalCount);

@@ -338,7 +338,7 @@ namespace UnityEngine
                 }
                 return list;
             }
-            if (!type.IsPrimitive && !type.IsEnum && type != typeof(string) && type.IsDefined(typeof(SerializableAttribute), false) && !type.IsValueType)
+            if (!type.IsPrimitive && !type.IsEnum && type != typeof(string) && type.IsDefined(typeof(SerializableAttribute), false) && (!type.IsValueType || v is JObject))
             {
                 object made = current ?? Serialization.New(type);
                 Overwrite(made, v as JObject, owner, root);
