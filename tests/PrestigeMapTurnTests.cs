@@ -45,7 +45,11 @@ public class PrestigeMapTurnTests
     [Fact]
     public void PlainSellResetsTheCityForMedalsThatRaisePricesAndUnlocksTheNextCity()
     {
-        using (GameHarness game = new GameHarness(Progressed))
+        using (GameHarness game = new GameHarness(s =>
+        {
+            Progressed(s);
+            s.WareHouse["1"] = new Dictionary<string, object> { { "level", 3 }, { "robotEndTime", DateTime.Now }, { "robotType", 1 } };
+        }))
         {
             game.Main();
             game.Run("click MapToggle", "wait 1");
@@ -68,6 +72,9 @@ public class PrestigeMapTurnTests
             Assert.Equal(1, game.City.data.resetQuantity);
             Assert.Equal(1, game.City.GetStageCount());
             Assert.False(game.SaveData.ProductList.ContainsKey("1"));
+            WareHouseData wareHouse = WareHouseManager.Instance().GetActiveWareHouse();
+            Assert.Equal(1, wareHouse.data.level);
+            Assert.Equal(int.Parse(GameData.getRecord("TransferPipeline", "1")["Capacity"]), wareHouse.Capacity);
             Assert.Equal("15", game.Main().moneyText.text);
 
             // Stage 1 sells at ProductPrice1 = 1, times the medal rate 369 × 0.01.
@@ -174,6 +181,10 @@ public class PrestigeMapTurnTests
             Assert.Equal(13, game.City.data.level);
             Assert.Equal(5, game.City.GetStage(0).level);
             Assert.True(game.City.data.money >= 1e6);
+            // Production and shipping run again in the city entered a second time.
+            double money = game.City.data.money;
+            game.Wait(20);
+            Assert.True(game.City.data.money > money);
             Assert.Equal(3, CityManager.Instance().GetCity("2").data.level);
             Assert.Empty(Engine.Exceptions);
         }
