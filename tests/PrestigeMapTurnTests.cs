@@ -100,16 +100,19 @@ public class PrestigeMapTurnTests
             Assert.Equal(2, CityManager.Instance().GetCities().Count);
             Assert.Empty(Engine.Exceptions);
         }
-        using (GameHarness game = new GameHarness(s => { Progressed(s); s.Medal = 100; s.Diamond = 150; }))
+        // 1200 + 369 medals pass both thresholds (300, 1500): cities 2 and 3 unlock in one sell.
+        using (GameHarness game = new GameHarness(s => { Progressed(s); s.Medal = 1200; s.Diamond = 150; }))
         {
             game.Main();
             Sell(game, "click UseDiamondBtn");
             Assert.Equal(50, Player.Instance().Diamond);
-            Assert.Equal(100f + 369f, Player.Instance().Medal);
+            Assert.Equal(1200f + 369f, Player.Instance().Medal);
             Assert.Equal(13, game.City.data.level);
             Assert.Equal(0, game.City.data.resetQuantity);
             Assert.Equal(5, game.City.GetStage(0).level);
-            Assert.Equal(2, CityManager.Instance().GetCities().Count);
+            Assert.Equal(3, CityManager.Instance().GetCities().Count);
+            game.Run("click MapToggle", "wait 1");
+            Assert.True(Active(game.Panel<MapPanel>("MapPanel"), "MapView/Content/City3/Go"));
             Assert.Empty(Engine.Exceptions);
         }
     }
