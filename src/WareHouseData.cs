@@ -224,6 +224,7 @@ public class WareHouseData
 		}
 
 		// 启动运营
+		SetTimeScale();
 		mainSequence.Play();
 	}
 	public void Stop()

@@ -1,0 +1,135 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// The warehouse (capacity, full arrow, swipe boost, upgrade), the robot boosts, the earning boost,
+/// the warnings and the interstitials.
+/// </summary>
+public class WarehouseTests
+{
+    /// <summary>A game past the tutorial, with the first stage at level 5 and the given city money and level.</summary>
+    private static GameHarness Progressed(double money, int level, Action<NewSaveData> more = null)
+    {
+        return new GameHarness(save =>
+        {
+            save.City["1"] = new Dictionary<string, object>
+            {
+                { "money", money }, { "level", level }, { "experience", 0 }, { "leaveTime", DateTime.Now },
+                { "unlockVideo", 0 }, { "resetQuantity", 0 }
+            };
+            save.ProductList["1"] = new Dictionary<string, object> { { "level", 5 } };
+            save.GuideId = 6;
+            save.LastLogout = DateTime.Now;
+            if (more != null) more(save);
+        });
+    }
+
+    private static WareHouseData WareHouse
+    {
+        get { return WareHouseManager.Instance().GetActiveWareHouse(); }
+    }
+
+    [Fact]
+    public void StrengthenPanelUpgradesTheWarehouseForItsPrice()
+    {
+        using (GameHarness game = Progressed(5000, 5))
+        {
+            game.Main();
+            game.Run("click TransferUpgradeBtn");
+            StrengthenPanel panel = game.Panel<StrengthenPanel>("StrengthenPanel");
+            Assert.NotNull(panel);
+            Assert.Equal("LV.1", panel.levelText.text);
+            Assert.Equal("10", panel.capacityText.text);
+            Assert.Equal("1X", panel.speedText.text);
+            Assert.Equal("50", panel.priceText.text);
+
+            game.Run("click StrengthenPanel/upgradeBtn");
+            Assert.Equal(2, WareHouse.data.level);
+            Assert.Equal(15, WareHouse.Capacity);
+            Assert.Equal(1.2f, WareHouse.GetTimeScale(), 3);
+            Assert.Equal(4950, game.City.data.money, 3);
+            Assert.Equal("LV.2", panel.levelText.text);
+            Assert.Equal("15", panel.capacityText.text);
+            Assert.Equal("1.2X", panel.speedText.text);
+            Assert.Equal("400", panel.priceText.text);
+            Assert.Equal(2, Convert.ToInt32(game.SaveData.WareHouse["1"]["level"]));
+
+            game.Run("click StrengthenPanel/closeBtn");
+            Assert.Null(game.Panel<StrengthenPanel>("StrengthenPanel"));
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void WarehouseUpgradeIsRefusedWhenMoneyIsShort()
+    {
+        using (GameHarness game = Progressed(10, 3))
+        {
+            game.Main();
+            game.Run("click TransferUpgradeBtn");
+            StrengthenPanel panel = game.Panel<StrengthenPanel>("StrengthenPanel");
+            Assert.False(panel.upgradeBtn.interactable);
+            game.Run("click StrengthenPanel/upgradeBtn");
+            double money = game.City.data.money;
+            bool called = false;
+            WareHouse.Upgrade(() => called = true);
+            Assert.False(called);
+            Assert.Equal(money, game.City.data.money);
+            Assert.Equal(1, WareHouse.data.level);
+            Assert.Equal(10, WareHouse.Capacity);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    /// <summary>The speed the warehouse's shipping timer runs at.</summary>
+    private static float ShippingSpeed()
+    {
+        return ((DG.Tweening.Sequence)typeof(WareHouseData).GetField("mainSequence", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(WareHouse)).timeScale;
+    }
+
+    [Fact]
+    public void UpgradedWarehouseShipsAtItsLevelSpeedAfterARestart()
+    {
+        using (GameHarness game = Progressed(5000, 5, save => save.WareHouse["1"] = new Dictionary<string, object>
+            {
+                { "level", 3 }, { "robotEndTime", DateTime.Now }, { "robotType", RobotTimeScaleType.None }
+            }))
+        {
+            game.Main();
+            Assert.Equal(20, WareHouse.Capacity);
+            Assert.Equal(1.5f, ShippingSpeed(), 3);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void FullWarehouseShowsTheArrowAndARightSwipeSpeedsShippingForASecond()
+    {
+        using (GameHarness game = Progressed(5000, 5))
+        {
+            UIMain main = game.Main();
+            Assert.False(main.transferDragArrow.activeSelf);
+            game.Wait(15);
+            Assert.True(WareHouse.IsFull());
+            Assert.Equal(10, WareHouse.GetGoodsCount());
+            Assert.Equal("10", main.transferCapacityText.text);
+            Assert.True(main.transferDragArrow.activeSelf);
+
+            game.Run("drag Drag -200 0");
+            Assert.True(main.transferDragArrow.activeSelf);
+            Assert.False(WareHouse.DragTimeScale);
+
+            game.Run("drag Drag 200 0");
+            Assert.False(main.transferDragArrow.activeSelf);
+            Assert.True(WareHouse.DragTimeScale);
+            Assert.Equal(9f, ShippingSpeed(), 3);
+            game.Wait(1.5f);
+            Assert.False(WareHouse.DragTimeScale);
+            Assert.Equal(1f, ShippingSpeed(), 3);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+}
