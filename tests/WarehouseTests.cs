@@ -132,4 +132,87 @@ public class WarehouseTests
             Assert.Empty(Engine.Exceptions);
         }
     }
+
+    [Fact]
+    public void RobotVisitsAndItsFreeBoostDoublesShippingWithACountdown()
+    {
+        using (GameHarness game = Progressed(5000, 5))
+        {
+            UIMain main = game.Main();
+            game.Run("click Robot");
+            Assert.Null(game.Panel<RobotPanel>("RobotPanel"));
+            game.Wait(60);
+            Assert.True(RobotData.Instance().IsTransferRobotReady());
+            game.Run("click Robot");
+            Assert.NotNull(game.Panel<RobotPanel>("RobotPanel"));
+
+            game.Run("click RobotPanel/closeBtn");
+            Assert.Null(game.Panel<RobotPanel>("RobotPanel"));
+            Assert.False(RobotData.Instance().IsTransferRobotReady());
+            Assert.Equal(RobotTimeScaleType.Normal, WareHouse.RobotTimeScale);
+            Assert.Equal(2f, ShippingSpeed(), 3);
+            Assert.True(main.transferCountDownUI.activeSelf);
+            Assert.Equal("X2", main.transferSpeedUpText.text);
+            Assert.Equal("01:00", main.transferSpeedUpTimeText.text);
+            game.Wait(30.5f);
+            Assert.Equal("00:30", main.transferSpeedUpTimeText.text);
+            game.Wait(31);
+            Assert.Equal(RobotTimeScaleType.None, WareHouse.RobotTimeScale);
+            Assert.Equal(1f, ShippingSpeed(), 3);
+            Assert.False(main.transferCountDownUI.activeSelf);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void RobotVideoAndDiamondBoostsRunForTheirTimeAndDiamondsAreChecked()
+    {
+        using (GameHarness game = Progressed(5000, 5, save => save.Diamond = 10))
+        {
+            UIMain main = game.Main();
+            game.Wait(60);
+            game.Run("click Robot", "click RobotPanel/videoBtn", "wait 0.5");
+            Assert.Null(game.Panel<RobotPanel>("RobotPanel"));
+            Assert.Equal(3f, ShippingSpeed(), 3);
+            Assert.Equal("X3", main.transferSpeedUpText.text);
+            Assert.Equal("01:30", main.transferSpeedUpTimeText.text);
+
+            game.Wait(100);
+            Assert.Equal(1f, ShippingSpeed(), 3);
+            game.Run("click Robot", "click RobotPanel/diamondBtn");
+            Assert.Equal(0, Player.Instance().Diamond);
+            Assert.Equal(4f, ShippingSpeed(), 3);
+            Assert.Equal("X4", main.transferSpeedUpText.text);
+            Assert.Equal("02:30", main.transferSpeedUpTimeText.text);
+            game.Wait(151);
+            Assert.Equal(1f, ShippingSpeed(), 3);
+            // The countdown steps by WaitForSeconds(1), which resumes a frame late each second.
+            game.Wait(3);
+            Assert.False(main.transferCountDownUI.activeSelf);
+
+            game.Wait(96);
+            game.Run("click Robot");
+            Assert.False(game.Panel<RobotPanel>("RobotPanel").diamondBtn.interactable);
+            game.Run("click RobotPanel/diamondBtn");
+            Assert.NotNull(game.Panel<RobotPanel>("RobotPanel"));
+            Assert.Equal(RobotTimeScaleType.None, WareHouse.RobotTimeScale);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void RobotComesOnlyAfterTheGuideReachesTheWarehouseUpgrade()
+    {
+        using (GameHarness game = Progressed(5000, 3, save => save.GuideId = 5))
+        {
+            game.Main();
+            game.Wait(70);
+            Assert.False(RobotData.Instance().IsTransferRobotReady());
+            game.Run("click TransferUpgradeBtn", "click StrengthenPanel/closeBtn");
+            Assert.Equal(6, game.SaveData.GuideId);
+            game.Wait(61);
+            Assert.True(RobotData.Instance().IsTransferRobotReady());
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
 }
