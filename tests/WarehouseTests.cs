@@ -215,4 +215,44 @@ public class WarehouseTests
             Assert.Empty(Engine.Exceptions);
         }
     }
+
+    /// <summary>The city money added by each payout while the game runs for the given time.</summary>
+    private static List<double> Payouts(GameHarness game, float seconds)
+    {
+        List<double> payouts = new List<double>();
+        double last = game.City.data.money;
+        Action record = () => { payouts.Add(game.City.data.money - last); last = game.City.data.money; };
+        CityManager.Instance().AddMoneyEvent(record);
+        game.Wait(seconds);
+        CityManager.Instance().RemoveMoneyEvent(record);
+        return payouts;
+    }
+
+    [Fact]
+    public void EarningBoostVideoTriplesThePayoutForTwoHoursWithItsCountdown()
+    {
+        using (GameHarness game = Progressed(5000, 6))
+        {
+            UIMain main = game.Main();
+            Assert.False(main.EarningEfficiencyCountDownText.gameObject.activeSelf);
+            Assert.Contains(Payouts(game, 20), p => p % 3 != 0);
+
+            game.Run("click EarningEfficiency");
+            EarningEfficiencyPanel panel = game.Panel<EarningEfficiencyPanel>("EarningEfficiencyPanel");
+            Assert.False(panel.countDown.gameObject.activeSelf);
+            game.Run("click EarningEfficiencyPanel/draw", "wait 1");
+            double left = (game.SaveData.EarningEfficiencyTime - DateTime.Now).TotalSeconds;
+            Assert.InRange(left, 7190, 7200);
+            Assert.True(panel.countDown.gameObject.activeSelf);
+            Assert.Equal("01:59:59", panel.countDown.text);
+            Assert.True(main.EarningEfficiencyCountDownText.gameObject.activeSelf);
+            Assert.Equal("01:59:59", main.EarningEfficiencyCountDownText.text);
+
+            game.Run("click EarningEfficiencyPanel/close");
+            List<double> payouts = Payouts(game, 20);
+            Assert.NotEmpty(payouts);
+            Assert.All(payouts, p => Assert.Equal(0, p % 3));
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
 }
