@@ -255,4 +255,90 @@ public class WarehouseTests
             Assert.Empty(Engine.Exceptions);
         }
     }
+
+    [Fact]
+    public void InterstitialAfterItsIntervalIsOfferedByTheGuideAndRewardsDiamonds()
+    {
+        using (GameHarness game = Progressed(5000, 5))
+        {
+            game.Main();
+            game.Wait(184);
+            Assert.True(AdsLogic.s_isShowAds);
+            game.Run("click Robot", "click RobotPanel/closeBtn", "wait 1");
+            GuidePanel guide = game.Panel<GuidePanel>("GuidePanel");
+            Assert.NotNull(guide);
+            Assert.Contains(AdsLogic.s_dialogueStart, game.Run("screen"));
+
+            game.Run("click GuidePanel/m_WatchAdsBtn", "wait 1.5");
+            Assert.Equal(DiamondConfig.interstitialReward, Player.Instance().Diamond);
+            Assert.NotNull(game.Panel<EffectPanel>("EffectPanel"));
+            Assert.Contains(AdsLogic.s_dialogueEnd, game.Run("screen"));
+            Assert.False(AdsLogic.s_isShowAds);
+            game.Run("click GuidePanel/m_WatchAdsBtn");
+            Assert.Null(game.Panel<GuidePanel>("GuidePanel"));
+
+            // The next robot visit comes before the interval has run again: no interstitial.
+            game.Wait(101);
+            game.Run("click Robot", "click RobotPanel/closeBtn", "wait 1");
+            Assert.Equal(RobotTimeScaleType.Normal, WareHouse.RobotTimeScale);
+            Assert.Null(game.Panel<GuidePanel>("GuidePanel"));
+            Assert.Equal(DiamondConfig.interstitialReward, Player.Instance().Diamond);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    /// <summary>Whether the tag asks for an interstitial now; the offer is closed again.</summary>
+    private static bool Offered(GameHarness game, string tag, object condition, Action callback = null)
+    {
+        AdsLogic.ShowInterstitial(tag, condition, callback);
+        bool offered = game.Panel<GuidePanel>("GuidePanel") != null;
+        UIManager.Instance().Close("GuidePanel");
+        return offered;
+    }
+
+    [Fact]
+    public void InterstitialTagsAskForAnAdOnlyUnderTheirConditions()
+    {
+        using (GameHarness game = Progressed(5000, 5, save =>
+            {
+                save.Medal = 1;
+                save.StatisticsGlobal["totalUnlock"] = 1;
+            }))
+        {
+            game.Main();
+            bool called = false;
+            Assert.False(Offered(game, "Map", null, () => called = true));
+            Assert.True(called);
+
+            game.Wait(181);
+            Assert.True(Offered(game, "Map", null));
+            Assert.True(Offered(game, "Advance", null));
+            Assert.True(Offered(game, "Robot", null));
+            Assert.True(Offered(game, "Investor", AwardPanelType.Investor));
+            Assert.False(Offered(game, "Investor", AwardPanelType.Offline));
+            Assert.True(Offered(game, "Stage", "1"));
+            Assert.False(Offered(game, "Stage", "2"));
+            Assert.False(Offered(game, "Task", null));
+
+            // The second stage unlocked in all: the unlock asks for one.
+            game.Run("click UnlockBtn", "wait 0.2");
+            Assert.Equal(2, Player.Instance().GetStatisticsGlobalData("totalUnlock"));
+            Assert.NotNull(game.Panel<GuidePanel>("GuidePanel"));
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void NoAdsSkipsTheInterstitialAndGoesOn()
+    {
+        using (GameHarness game = Progressed(5000, 5, save => save.IsNoAds = true))
+        {
+            game.Main();
+            game.Wait(181);
+            bool called = false;
+            Assert.False(Offered(game, "Map", null, () => called = true));
+            Assert.True(called);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
 }
