@@ -84,6 +84,29 @@ public class WarehouseTests
         }
     }
 
+    [Fact]
+    public void LastWarehouseLevelEndsTheUpgrade()
+    {
+        using (GameHarness game = Progressed(1e9, 20, save => save.WareHouse["1"] = new Dictionary<string, object>
+            {
+                { "level", 9 }, { "robotEndTime", DateTime.Now }, { "robotType", RobotTimeScaleType.None }
+            }))
+        {
+            UIMain main = game.Main();
+            game.Run("click TransferUpgradeBtn", "click StrengthenPanel/upgradeBtn");
+            StrengthenPanel panel = game.Panel<StrengthenPanel>("StrengthenPanel");
+            Assert.Equal("LV.10", panel.levelText.text);
+            Assert.Equal("100", panel.capacityText.text);
+            Assert.False(panel.upgradeBtn.gameObject.activeSelf);
+            Assert.False(main.transferUpgradeBtn.gameObject.activeSelf);
+            double money = game.City.data.money;
+            WareHouse.Upgrade(() => { });
+            Assert.Equal(10, WareHouse.data.level);
+            Assert.Equal(money, game.City.data.money);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
     /// <summary>The speed the warehouse's shipping timer runs at.</summary>
     private static float ShippingSpeed()
     {
@@ -338,6 +361,28 @@ public class WarehouseTests
             bool called = false;
             Assert.False(Offered(game, "Map", null, () => called = true));
             Assert.True(called);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void WithoutAVideoTheBoostButtonsAreOffUntilOneLoads()
+    {
+        using (GameHarness game = Progressed(5000, 6))
+        {
+            Application.internetReachability = NetworkReachability.NotReachable;
+            game.Main();
+            game.Run("click EarningEfficiency");
+            EarningEfficiencyPanel earning = game.Panel<EarningEfficiencyPanel>("EarningEfficiencyPanel");
+            Assert.False(earning.draw.interactable);
+            Assert.True(earning.mask.gameObject.activeSelf);
+            game.Run("click EarningEfficiencyPanel/draw");
+            Assert.False(BattleData.Instance().IsIncreasedRevenueEfficiency());
+
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            game.Wait(6);
+            Assert.True(earning.draw.interactable);
+            Assert.False(earning.mask.gameObject.activeSelf);
             Assert.Empty(Engine.Exceptions);
         }
     }
