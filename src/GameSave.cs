@@ -171,6 +171,7 @@ public class GameSave
             cityDic.Add("experience", oldData.Experience);
             cityDic.Add("leaveTime", oldData.LastLogout);
             cityDic.Add("unlockVideo", oldData.UnlockVideo);
+            cityDic.Add("resetQuantity", 0);
             tempCity.Add(cityIdStr, cityDic);
 
             Dictionary<string, object> warehouseDic = new Dictionary<string, object>();

@@ -116,7 +116,7 @@ public class InvestorData
         if (hasInvestor)
         {
             hasInvestor = false;
-            startSeq.Kill(false);
+            startSeq.Pause();
             EventManager.Instance().Dispatch(new object[] { "investorLeave" });
             repeatSeq.Restart();
             return true;

@@ -85,6 +85,7 @@ public class Player
         // directly.
         shopList = data.ShopList;
         statisticsGlobal = data.StatisticsGlobal;
+        PlayTime = Convert.ToSingle(GetStatisticsGlobalData("playTime"));
 
         SetMoneyRate();
         SetFameRate();
