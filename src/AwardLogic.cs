@@ -66,7 +66,8 @@ public static class AwardLogic
         CityData city = CityManager.Instance().GetActiveCity();
         if (type == AwardPanelType.Offline)
         {
-            // The panel shows the VIP bonus of 20% on the offline award.
+            // The panel shows and pays the VIP bonus of 20% on top of GetOfflineMoney, which
+            // already holds the VIP factor.
             if (Player.Instance().VIP)
             {
                 money *= 1.2f;

@@ -47,6 +47,7 @@ public class GuideAndAwardTests
             Assert.True(game.City.data.level >= 3);
             game.Run("click NextBtn", "wait 1", "click TransferUpgradeBtn");
             Assert.Equal(6, game.SaveData.GuideId);
+            Assert.Null(Dialogue());
 
             game.Wait(61);
             Assert.True(InvestorData.Instance().IsInvestorAwardReady());
@@ -185,9 +186,10 @@ public class GuideAndAwardTests
                 game.Run("click Investor");
                 AwardPanel panel = game.Panel<AwardPanel>("AwardPanel");
                 Assert.Equal(LocalizationManager.Instance().GetText("15"), panel.titleText.text);
-                // The award is the city's income a second times the investor's MoneyRate times 0.1.
+                // The award is the city's income a second (1.5) times the investor's MoneyRate (300,
+            // 500 or 1000) times 0.1.
                 double award = AwardLogic.GetAwardMoney(AwardPanelType.Investor);
-                Assert.Contains(Math.Round(award, 3), new[] { 1.5 * 300 * 0.1, 1.5 * 500 * 0.1, 1.5 * 1000 * 0.1 });
+                Assert.Contains(Math.Round(award, 3), new[] { 45.0, 75.0, 150.0 });
                 AssertClaim(game, button, button == "closeBtn" ? award : award * Multiple);
                 Assert.False(InvestorData.Instance().IsInvestorAwardReady());
                 game.Run("click Investor");
