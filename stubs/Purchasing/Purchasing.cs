@@ -151,6 +151,8 @@ namespace UnityEngine.Purchasing
 
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
+            // As the real store, initialization waits for a network; here it waits for good.
+            if (Application.internetReachability == NetworkReachability.NotReachable) return;
             Store store = new Store(listener, builder.products.ConvertAll(d => new Product(d)).ToArray());
             listener.OnInitialized(store, store);
         }
