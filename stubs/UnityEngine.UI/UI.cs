@@ -87,18 +87,11 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic
     {
         [SerializeField] string m_Text = "";
-        [SerializeField] int m_FontSize = 14;
 
         public virtual string text
         {
             get { return m_Text; }
             set { m_Text = value ?? ""; }
-        }
-
-        public int fontSize
-        {
-            get { return m_FontSize; }
-            set { m_FontSize = value; }
         }
     }
 
@@ -212,18 +205,6 @@ namespace UnityEngine.UI
         [SerializeField] float m_Value;
         SliderEvent m_OnValueChanged = new SliderEvent();
 
-        public float minValue
-        {
-            get { return m_MinValue; }
-            set { m_MinValue = value; }
-        }
-
-        public float maxValue
-        {
-            get { return m_MaxValue; }
-            set { m_MaxValue = value; }
-        }
-
         public float value
         {
             get { return m_Value; }
@@ -293,13 +274,6 @@ namespace UnityEngine.UI
         {
             get { return m_NormalizedPosition.x; }
             set { normalizedPosition = new Vector2(value, m_NormalizedPosition.y); }
-        }
-
-        public Vector2 velocity { get; set; }
-
-        public void StopMovement()
-        {
-            velocity = Vector2.zero;
         }
     }
 

@@ -40,12 +40,6 @@ namespace UnityEngine
         {
             properties[property] = value;
         }
-
-        public Vector4 GetVector(string property)
-        {
-            object value;
-            return properties.TryGetValue(property, out value) && value is Vector4 ? (Vector4)value : new Vector4(0, 0, 0, 0);
-        }
     }
 
     public sealed class AudioClip : Object
@@ -72,12 +66,6 @@ namespace UnityEngine
         }
 
         public bool isPlaying { get; private set; }
-
-        public bool loop { get; set; }
-
-        public float volume { get; set; }
-
-        public bool mute { get; set; }
 
         public void Play()
         {
@@ -106,12 +94,6 @@ namespace UnityEngine
         public void SetBool(string name, bool value)
         {
             bools[name] = value;
-        }
-
-        public bool GetBool(string name)
-        {
-            bool value;
-            return bools.TryGetValue(name, out value) && value;
         }
     }
 

@@ -37,7 +37,6 @@ namespace UnityEngine
             public MonoBehaviour owner;
             public string method;
             public float due;
-            public float repeat;
         }
 
         public static void RegisterScene(string name, Action build)
@@ -269,19 +268,9 @@ namespace UnityEngine
             coroutines.RemoveAll(c => c.done);
         }
 
-        internal static void Invoke(MonoBehaviour owner, string method, float time, float repeat)
+        internal static void Invoke(MonoBehaviour owner, string method, float time)
         {
-            invokes.Add(new InvokeCall { owner = owner, method = method, due = Time.time + time, repeat = repeat });
-        }
-
-        internal static void CancelInvoke(MonoBehaviour owner, string method)
-        {
-            invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return invokes.Exists(i => i.owner == (object)owner && i.method == method);
+            invokes.Add(new InvokeCall { owner = owner, method = method, due = Time.time + time });
         }
 
         static void RunInvokes()
@@ -294,8 +283,7 @@ namespace UnityEngine
                     continue;
                 }
                 if (Time.time + 1e-5f < call.due) continue;
-                if (call.repeat > 0) call.due += call.repeat;
-                else invokes.Remove(call);
+                invokes.Remove(call);
                 Call(call.owner, call.method, null);
             }
         }

@@ -165,13 +165,5 @@ namespace UnityEngine
         {
             return Engine.FindActive(name);
         }
-
-        public void SendMessage(string methodName, object value)
-        {
-            foreach (Component c in components.ToArray())
-            {
-                if (c is MonoBehaviour) Engine.Call((MonoBehaviour)c, methodName, value);
-            }
-        }
     }
 }

@@ -57,16 +57,6 @@ namespace UnityEngine
 
         public static int frameCount { get; internal set; }
         public static float timeScale = 1f;
-
-        public static float unscaledDeltaTime
-        {
-            get { return deltaTime; }
-        }
-
-        public static float realtimeSinceStartup
-        {
-            get { return time; }
-        }
     }
 
     public static class Application

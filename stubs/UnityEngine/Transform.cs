@@ -78,11 +78,6 @@ namespace UnityEngine
             return Vector3.Divide(world - position, lossyScale);
         }
 
-        public Vector3 TransformVector(Vector3 local)
-        {
-            return Vector3.Scale(lossyScale, local);
-        }
-
         public Vector3 InverseTransformVector(Vector3 world)
         {
             return Vector3.Divide(world, lossyScale);
@@ -145,11 +140,6 @@ namespace UnityEngine
             SetSiblingIndex(int.MaxValue);
         }
 
-        public void SetAsFirstSibling()
-        {
-            SetSiblingIndex(0);
-        }
-
         public void SetSiblingIndex(int index)
         {
             List<Transform> list = parentTransform != null ? parentTransform.children : null;
@@ -192,20 +182,6 @@ namespace UnityEngine
             return current;
         }
 
-        public Transform FindChild(string path)
-        {
-            return Find(path);
-        }
-
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t.parentTransform)
-            {
-                if (t == p) return true;
-            }
-            return false;
-        }
-
         public void Translate(Vector3 translation)
         {
             Translate(translation, Space.Self);
@@ -220,15 +196,6 @@ namespace UnityEngine
         public void Rotate(Vector3 eulers)
         {
             m_LocalRotation = m_LocalRotation * Quaternion.Euler(eulers);
-        }
-
-        public void Rotate(float x, float y, float z)
-        {
-            Rotate(new Vector3(x, y, z));
-        }
-
-        public void LookAt(Transform target)
-        {
         }
 
         public IEnumerator GetEnumerator()
