@@ -133,19 +133,8 @@ namespace GoogleMobileAds.Api
         }
     }
 
-    // Banner types: GoogleMobileAdsHelper holds a BannerView field; AdSize and AdPosition are named
-    // only by AdsManager, which is left out of the build.
+    // GoogleMobileAdsHelper holds a BannerView field and never shows a banner.
     public class BannerView
     {
-    }
-
-    public class AdSize
-    {
-        public static readonly AdSize Banner = new AdSize();
-    }
-
-    public enum AdPosition
-    {
-        Bottom
     }
 }

@@ -10,8 +10,6 @@ namespace PathologicalGames
 {
     public class SpawnPool : MonoBehaviour
     {
-        public string poolName = "";
-
         // Every instance made, with the name of its prefab, and the despawned ones free for reuse.
         readonly Dictionary<Transform, string> instances = new Dictionary<Transform, string>();
         readonly List<Transform> free = new List<Transform>();
