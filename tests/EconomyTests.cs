@@ -10,24 +10,6 @@ using Xunit;
 /// </summary>
 public class EconomyTests
 {
-    /// <summary>A save past the tutorial in city 1 at that level and money, stages 1.. at the given levels.</summary>
-    private static Action<NewSaveData> Progress(int level, double money, params int[] stageLevels)
-    {
-        return save =>
-        {
-            save.GuideId = 6;
-            save.City["1"] = new Dictionary<string, object>
-            {
-                { "money", money }, { "level", level }, { "experience", 0.0 }, { "leaveTime", DateTime.Now },
-                { "unlockVideo", 0 }, { "resetQuantity", 0 }
-            };
-            for (int i = 0; i < stageLevels.Length; i++)
-            {
-                save.ProductList[(i + 1).ToString()] = new Dictionary<string, object> { { "level", stageLevels[i] } };
-            }
-        };
-    }
-
     private static FactoryViewsHolder Row(UIMain main, int index)
     {
         return main.factorySria.GetItemViewsHolder(index);
@@ -41,7 +23,7 @@ public class EconomyTests
     [Fact]
     public void ProductionShipsGoodsAndThePayoutRaisesMoneyExperienceAndLevelOnTheHud()
     {
-        using (GameHarness game = new GameHarness(Progress(1, 0, 1)))
+        using (GameHarness game = new GameHarness(GameHarness.Progress(1, 0, 1)))
         {
             UIMain main = game.Main();
             Assert.Equal("1", main.levelText.text);
@@ -93,7 +75,7 @@ public class EconomyTests
     [Fact]
     public void AStageUnlocksAfterItsNumberOfVideos()
     {
-        using (GameHarness game = new GameHarness(Progress(2, 0, 1, 1)))
+        using (GameHarness game = new GameHarness(GameHarness.Progress(2, 0, 1, 1)))
         {
             UIMain main = game.Main();
             FactoryViewsHolder row = Row(main, 2);
@@ -119,7 +101,7 @@ public class EconomyTests
     [Fact]
     public void UpgradingAStageRaisesItsStarsParentLevelMachineAndPriceAlsoByHoldingTheButton()
     {
-        using (GameHarness game = new GameHarness(Progress(3, 1000, 5)))
+        using (GameHarness game = new GameHarness(GameHarness.Progress(3, 1000, 5)))
         {
             UIMain main = game.Main();
             ProductPipeline stage = game.City.GetStage(0);
@@ -155,7 +137,7 @@ public class EconomyTests
     [Fact]
     public void UpgradeNeedsMoreMoneyThanItsPriceAndStopsAtTheMaximumLevelWhereAdvanceShows()
     {
-        using (GameHarness game = new GameHarness(Progress(3, 0, 24)))
+        using (GameHarness game = new GameHarness(GameHarness.Progress(3, 0, 24)))
         {
             UIMain main = game.Main();
             ProductPipeline stage = game.City.GetStage(0);
@@ -183,7 +165,7 @@ public class EconomyTests
     [Fact]
     public void AdvancingOnTheWheelWithMoneyAndVideoFillsTheProgressAndTheStageTakesItsNextMaterial()
     {
-        using (GameHarness game = new GameHarness(Progress(9, 1000000, 25)))
+        using (GameHarness game = new GameHarness(GameHarness.Progress(9, 1000000, 25)))
         {
             UIMain main = game.Main();
             ProductPipeline stage = game.City.GetStage(0);
@@ -227,7 +209,7 @@ public class EconomyTests
     [Fact]
     public void TheTenthLevelAsksForARatingAndFourStarsOpenTheStorePage()
     {
-        using (GameHarness game = new GameHarness(Progress(9, 0, 25)))
+        using (GameHarness game = new GameHarness(GameHarness.Progress(9, 0, 25)))
         {
             game.Main();
             game.City.data.experience = 669;
@@ -249,7 +231,7 @@ public class EconomyTests
     [Fact]
     public void LevelUpsTakeOneLevelAPayoutAndTheRatingPromptComesBackEveryTenthLevelUntilSubmitted()
     {
-        using (GameHarness game = new GameHarness(Progress(1, 0)))
+        using (GameHarness game = new GameHarness(GameHarness.Progress(1, 0)))
         {
             game.Main();
             CityData city = game.City;
@@ -283,7 +265,7 @@ public class EconomyTests
     [Fact]
     public void AProductionSequenceDeliversItsGoodsAfterItsInterval()
     {
-        using (GameHarness game = new GameHarness(Progress(1, 0, 6)))
+        using (GameHarness game = new GameHarness(GameHarness.Progress(1, 0, 6)))
         {
             game.Main();
             WareHouseData house = WareHouseManager.Instance().GetActiveWareHouse();
@@ -306,7 +288,7 @@ public class EconomyTests
     [Fact]
     public void APanelOpenedByUIManagerLandsInItsLayerAndShows()
     {
-        using (GameHarness game = new GameHarness(Progress(1, 0)))
+        using (GameHarness game = new GameHarness(GameHarness.Progress(1, 0)))
         {
             game.Main();
             UIManager.Instance().Open("EvaluatePanel");

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -71,6 +72,30 @@ public sealed class GameHarness : IDisposable
     {
         BaseUI panel = UIManager.Instance().GetPanel(name);
         return panel != null && panel.gameObject.activeInHierarchy ? panel as T : null;
+    }
+
+    /// <summary>A save past the tutorial: city 1 at that level and money, stages 1.. at the given levels.</summary>
+    public static Action<NewSaveData> Progress(int level, double money, params int[] stageLevels)
+    {
+        return save =>
+        {
+            save.GuideId = 6;
+            save.LastLogout = DateTime.Now;
+            save.City["1"] = CityEntry(money, level, DateTime.Now);
+            for (int i = 0; i < stageLevels.Length; i++)
+            {
+                save.ProductList[(i + 1).ToString()] = new Dictionary<string, object> { { "level", stageLevels[i] }, { "advance", 1 } };
+            }
+        };
+    }
+
+    /// <summary>The save entry of a city with that money, level and leave time.</summary>
+    public static Dictionary<string, object> CityEntry(double money, int level, DateTime leaveTime)
+    {
+        return new Dictionary<string, object>
+        {
+            { "money", money }, { "level", level }, { "experience", 0.0 }, { "leaveTime", leaveTime }, { "unlockVideo", 0 }, { "resetQuantity", 0 }
+        };
     }
 
     public static void WriteSave(string dataPath, Action<NewSaveData> edit)

@@ -63,7 +63,7 @@ public class GuideAndAwardTests
         {
             save.GuideId = 2;
             save.ProductList["1"] = new Dictionary<string, object> { { "level", 1 }, { "advance", 1 } };
-            save.City["1"] = City(15, 1, DateTime.Now);
+            save.City["1"] = GameHarness.CityEntry(15, 1, DateTime.Now);
             save.City["1"]["experience"] = 18;
         }))
         {
@@ -92,7 +92,7 @@ public class GuideAndAwardTests
             save.GuideId = 6;
             save.IsEvaluated = true;
             save.ProductList["1"] = new Dictionary<string, object> { { "level", 10 }, { "advance", 2 } };
-            save.City["1"] = City(0, 2, DateTime.Now);
+            save.City["1"] = GameHarness.CityEntry(0, 2, DateTime.Now);
         }))
         {
             UIMain main = game.Main();
@@ -133,7 +133,7 @@ public class GuideAndAwardTests
             save.GuideId = 6;
             save.Diamond = 15;
             save.ProductList["1"] = new Dictionary<string, object> { { "level", 3 }, { "advance", 1 } };
-            save.City["1"] = City(100, 2, DateTime.Now.AddHours(-3));
+            save.City["1"] = GameHarness.CityEntry(100, 2, DateTime.Now.AddHours(-3));
         }))
         {
             game.Main();
@@ -208,8 +208,8 @@ public class GuideAndAwardTests
             save.GuideId = 6;
             save.ProductList["1"] = new Dictionary<string, object> { { "level", 3 }, { "advance", 1 } };
             save.ProductList["11"] = new Dictionary<string, object> { { "level", 3 }, { "advance", 1 } };
-            save.City["1"] = City(100, 2, DateTime.Now);
-            save.City["2"] = City(100, 2, DateTime.Now);
+            save.City["1"] = GameHarness.CityEntry(100, 2, DateTime.Now);
+            save.City["2"] = GameHarness.CityEntry(100, 2, DateTime.Now);
             save.WareHouse["1"] = WareHouse();
             save.WareHouse["2"] = WareHouse();
         }))
@@ -243,14 +243,6 @@ public class GuideAndAwardTests
         game.City.data.leaveTime = DateTime.Now.AddHours(-hoursAway);
         game.Run("focus on", "wait 0.5");
         Assert.NotNull(game.Panel<AwardPanel>("AwardPanel"));
-    }
-
-    static Dictionary<string, object> City(double money, int level, DateTime leaveTime)
-    {
-        return new Dictionary<string, object>
-        {
-            { "money", money }, { "level", level }, { "experience", 0 }, { "leaveTime", leaveTime }, { "unlockVideo", 0 }, { "resetQuantity", 0 }
-        };
     }
 
     static Dictionary<string, object> WareHouse()

@@ -7,21 +7,13 @@ using Xunit;
 /// <summary>Workers and directors (WorkerPanel), and VIP (VipPanel).</summary>
 public class ManagerTests
 {
-    /// <summary>A save of city 1 at the given level and money, with stages 1..n at the given levels.</summary>
+    /// <summary>A save of city 1 at the given level, money and diamonds, with stages 1..n at the given levels.</summary>
     private static Action<NewSaveData> Progress(int level, double money, int diamonds, params int[] stageLevels)
     {
         return save =>
         {
-            save.City["1"] = new Dictionary<string, object> {
-                { "money", money }, { "level", level }, { "experience", 0.0 }, { "leaveTime", DateTime.Now },
-                { "unlockVideo", 0 }, { "resetQuantity", 0 } };
-            for (int i = 0; i < stageLevels.Length; i++)
-            {
-                save.ProductList[(i + 1).ToString()] = new Dictionary<string, object> { { "level", stageLevels[i] }, { "advance", 1 } };
-            }
+            GameHarness.Progress(level, money, stageLevels)(save);
             save.Diamond = diamonds;
-            save.CurrentCity = "1";
-            save.LastLogout = DateTime.Now;
         };
     }
 

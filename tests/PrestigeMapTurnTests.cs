@@ -15,14 +15,9 @@ public class PrestigeMapTurnTests
         s.FirstLogin = DateTime.Now;
         s.LastLogout = DateTime.Now;
         s.Day = 1;
-        s.City["1"] = CityEntry(1e6, 13, DateTime.Now);
+        s.City["1"] = GameHarness.CityEntry(1e6, 13, DateTime.Now);
         s.ProductList["1"] = new Dictionary<string, object> { { "level", 5 }, { "advance", 1 } };
         s.StatisticsByCity["1"] = new Dictionary<string, object> { { "totalMoney", 1e8 }, { "totalAdvance", 0 }, { "totalUnlock", 1 } };
-    }
-
-    static Dictionary<string, object> CityEntry(double money, int level, DateTime leaveTime)
-    {
-        return new Dictionary<string, object> { { "money", money }, { "level", level }, { "experience", 0.0 }, { "leaveTime", leaveTime }, { "unlockVideo", 0 }, { "resetQuantity", 0 } };
     }
 
     static string Text(BaseUI panel, string path)
@@ -150,7 +145,7 @@ public class PrestigeMapTurnTests
         using (GameHarness game = new GameHarness(s =>
         {
             Progressed(s);
-            s.City["2"] = CityEntry(500, 3, DateTime.Now.AddHours(-2));
+            s.City["2"] = GameHarness.CityEntry(500, 3, DateTime.Now.AddHours(-2));
             s.ProductList["11"] = new Dictionary<string, object> { { "level", 2 }, { "advance", 1 } };
             foreach (string id in new[] { "1", "2" })
                 s.WareHouse[id] = new Dictionary<string, object> { { "level", 1 }, { "robotEndTime", DateTime.Now }, { "robotType", 1 } };

@@ -15,14 +15,7 @@ public class WarehouseTests
     {
         return new GameHarness(save =>
         {
-            save.City["1"] = new Dictionary<string, object>
-            {
-                { "money", money }, { "level", level }, { "experience", 0 }, { "leaveTime", DateTime.Now },
-                { "unlockVideo", 0 }, { "resetQuantity", 0 }
-            };
-            save.ProductList["1"] = new Dictionary<string, object> { { "level", 5 } };
-            save.GuideId = 6;
-            save.LastLogout = DateTime.Now;
+            GameHarness.Progress(level, money, 5)(save);
             if (more != null) more(save);
         });
     }

@@ -9,23 +9,12 @@ using Xunit;
 /// </summary>
 public class WarningTests
 {
-    private static void Progress(NewSaveData save, int level, double money, int stageLevel)
-    {
-        save.GuideId = 6;
-        save.City["1"] = new Dictionary<string, object>
-        {
-            { "money", money }, { "level", level }, { "experience", 0.0 }, { "leaveTime", DateTime.Now },
-            { "unlockVideo", 0 }, { "resetQuantity", 0 }
-        };
-        save.ProductList["1"] = new Dictionary<string, object> { { "level", stageLevel } };
-    }
-
     [Fact]
     public void WithNoNetworkTheVipButtonWaitsForTheStoreThenWarnsAndCancelCloses()
     {
         using (GameHarness game = new GameHarness(path =>
         {
-            GameHarness.WriteSave(path, save => Progress(save, 6, 100, 1));
+            GameHarness.WriteSave(path, GameHarness.Progress(6, 100, 1));
             Application.internetReachability = NetworkReachability.NotReachable;
         }))
         {
@@ -47,7 +36,7 @@ public class WarningTests
     [Fact]
     public void ClosingTheAdvanceWheelAsksFirstAndCancelKeepsIt()
     {
-        using (GameHarness game = new GameHarness(save => Progress(save, 9, 1000000, 25)))
+        using (GameHarness game = new GameHarness(GameHarness.Progress(9, 1000000, 25)))
         {
             game.Main();
             game.Run("click Inner/AdvanceBtn", "click AdvancePanel/CloseBtn");
