@@ -41,19 +41,51 @@ namespace GoogleMobileAds.Api
         }
     }
 
-    public class RewardBasedVideoAd
+    /// <summary>What both ad kinds share: loading when requested, opening and closing.</summary>
+    public abstract class Ad
     {
-        static readonly RewardBasedVideoAd instance = new RewardBasedVideoAd();
-
-        bool loaded;
+        protected bool loaded;
 
         public event EventHandler<EventArgs> OnAdLoaded;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
         public event EventHandler<EventArgs> OnAdOpening;
-        public event EventHandler<EventArgs> OnAdStarted;
-        public event EventHandler<Reward> OnAdRewarded;
         public event EventHandler<EventArgs> OnAdClosed;
         public event EventHandler<EventArgs> OnAdLeavingApplication;
+
+        protected void Load()
+        {
+            if (Application.internetReachability == NetworkReachability.NotReachable)
+            {
+                loaded = false;
+                if (OnAdFailedToLoad != null) OnAdFailedToLoad(this, new AdFailedToLoadEventArgs { Message = "Network Error" });
+                return;
+            }
+            loaded = true;
+            if (OnAdLoaded != null) OnAdLoaded(this, EventArgs.Empty);
+        }
+
+        public bool IsLoaded()
+        {
+            return loaded;
+        }
+
+        /// <summary>Shows a loaded ad: it opens, plays what happens while it shows, and closes.</summary>
+        protected void Show(Action showing)
+        {
+            if (!loaded) return;
+            loaded = false;
+            if (OnAdOpening != null) OnAdOpening(this, EventArgs.Empty);
+            showing();
+            if (OnAdClosed != null) OnAdClosed(this, EventArgs.Empty);
+        }
+    }
+
+    public class RewardBasedVideoAd : Ad
+    {
+        static readonly RewardBasedVideoAd instance = new RewardBasedVideoAd();
+
+        public event EventHandler<EventArgs> OnAdStarted;
+        public event EventHandler<Reward> OnAdRewarded;
 
         public static RewardBasedVideoAd Instance
         {
@@ -62,69 +94,33 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request, string adUnitId)
         {
-            if (Application.internetReachability == NetworkReachability.NotReachable)
-            {
-                loaded = false;
-                if (OnAdFailedToLoad != null) OnAdFailedToLoad(this, new AdFailedToLoadEventArgs { Message = "Network Error" });
-                return;
-            }
-            loaded = true;
-            if (OnAdLoaded != null) OnAdLoaded(this, EventArgs.Empty);
-        }
-
-        public bool IsLoaded()
-        {
-            return loaded;
+            Load();
         }
 
         public void Show()
         {
-            if (!loaded) return;
-            loaded = false;
-            if (OnAdOpening != null) OnAdOpening(this, EventArgs.Empty);
-            if (OnAdStarted != null) OnAdStarted(this, EventArgs.Empty);
-            if (OnAdRewarded != null) OnAdRewarded(this, new Reward { Type = "reward", Amount = 1 });
-            if (OnAdClosed != null) OnAdClosed(this, EventArgs.Empty);
+            Show(() =>
+            {
+                if (OnAdStarted != null) OnAdStarted(this, EventArgs.Empty);
+                if (OnAdRewarded != null) OnAdRewarded(this, new Reward { Type = "reward", Amount = 1 });
+            });
         }
     }
 
-    public class InterstitialAd
+    public class InterstitialAd : Ad
     {
-        bool loaded;
-
-        public event EventHandler<EventArgs> OnAdLoaded;
-        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
-        public event EventHandler<EventArgs> OnAdOpening;
-        public event EventHandler<EventArgs> OnAdClosed;
-        public event EventHandler<EventArgs> OnAdLeavingApplication;
-
         public InterstitialAd(string adUnitId)
         {
         }
 
         public void LoadAd(AdRequest request)
         {
-            if (Application.internetReachability == NetworkReachability.NotReachable)
-            {
-                loaded = false;
-                if (OnAdFailedToLoad != null) OnAdFailedToLoad(this, new AdFailedToLoadEventArgs { Message = "Network Error" });
-                return;
-            }
-            loaded = true;
-            if (OnAdLoaded != null) OnAdLoaded(this, EventArgs.Empty);
-        }
-
-        public bool IsLoaded()
-        {
-            return loaded;
+            Load();
         }
 
         public void Show()
         {
-            if (!loaded) return;
-            loaded = false;
-            if (OnAdOpening != null) OnAdOpening(this, EventArgs.Empty);
-            if (OnAdClosed != null) OnAdClosed(this, EventArgs.Empty);
+            Show(() => { });
         }
 
         public void Destroy()
