@@ -285,6 +285,7 @@ public class CityData
         if (data.experience >= experience)
         {
             data.experience = 0;
+            GameSave.Instance().Save(GameSave.Instance().saveData.City, id, "experience", data.experience);
             LevelUp();
             return true;
         }

@@ -42,6 +42,7 @@ public class GameSave
         if (oldData != null)
         {
             saveData = GenerateNewSaveData(oldData);
+            SetData();
         }
         else
         {
@@ -64,8 +65,8 @@ public class GameSave
         string newPath = saveDir + "/newsave.json";
         if (File.Exists(oldPath))
         {
-            // The old file is deleted right after reading. The converted data exists only in
-            // memory until SetData writes newsave.json.
+            // The old file is deleted right after reading. InitSaveData writes the converted data
+            // to newsave.json at once.
             oldData = GetData<SaveData>(oldPath);
             File.Delete(oldPath);
         }
@@ -130,12 +131,16 @@ public class GameSave
         saveData.IsVIP = oldData.Vip;
         Dictionary<string, Dictionary<string, float>> tempShopList = new Dictionary<string, Dictionary<string, float>>();
         // Each old shop entry is stored under its old key plus one. It keeps only a WarehouseMoney
-        // value of 1, and its old value is dropped.
+        // value of 1 and the Rate that buying that warehouse item stores; its old value is dropped.
         foreach (var kvp in oldData.ShopList)
         {
             Dictionary<string, float> tempDic = new Dictionary<string, float>();
             tempDic.Add("WarehouseMoney", 1f);
-            tempShopList.Add((kvp.Key + 1).ToString(), tempDic);
+            string shopKey = (int.Parse(kvp.Key) + 1).ToString();
+            List<Dictionary<string, string>> shopRows = GameData.getRecords("Shop", new string[] { "ItemID", shopKey, "ProductType", "WarehouseMoney" });
+            if (shopRows.Count > 0)
+                tempDic.Add("Rate", float.Parse(shopRows[0]["Vaule"]));
+            tempShopList.Add(shopKey, tempDic);
         }
         // This converts a fraction to whole units. For example, 0.05 becomes 5.
         float bonusPerFame = Mathf.RoundToInt(oldData.BounsPerFame / 0.01f);
@@ -143,8 +148,8 @@ public class GameSave
         {
             {"BonusPerFame", bonusPerFame}
         };
-        // Shop key "10" holds the bonus. Add throws if an old shop key already produced "10".
-        tempShopList.Add("10", tempDic2);
+        // Shop key "10" holds the bonus, in place of an entry that an old shop key produced there.
+        tempShopList["10"] = tempDic2;
         saveData.ShopList = tempShopList;
         Dictionary<string, object> globalDic = new Dictionary<string, object>();
         globalDic.Add("totalMoney", oldData.AllTotalMoney);

@@ -145,6 +145,9 @@ public class GuideAndAwardTests
             Assert.Equal("X5", panel.videoFlagText.text);
             AssertClaim(game, "closeBtn", OfflineAward);
             Assert.Equal(6, game.SaveData.GuideId);
+            // The award levels the city up, and the save holds the experience that the level-up reset.
+            Assert.Equal(3, game.City.data.level);
+            Assert.Equal(game.City.data.experience, Convert.ToDouble(game.SaveData.City["1"]["experience"]));
 
             // On return after a long absence: the leave time written on leaving is set back.
             Return(game, 3);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Assets.SimpleAndroidNotifications;
 using Newtonsoft.Json;
 using UnityEngine;
@@ -84,7 +85,8 @@ public class SaveTests
             { "ProductList", products }, { "WorkerList", new Dictionary<string, object> { { "1", new Dictionary<string, object> { { "level", 2 } } } } },
             { "DirectorList", new Dictionary<string, object> { { "101", new Dictionary<string, object>() } } },
             { "GuideId", 6 }, { "PlayTime", 500 }, { "UnlockSceneQuantity", 1 }, { "TransferLevel", 2 }, { "Diamond", 7 },
-            { "BounsPerFame", 0.05 }, { "LastLogout", yesterday }, { "CoutinuousLoginQuantity", 4 }, { "Music", false }, { "IsEvaluated", true }
+            { "BounsPerFame", 0.05 }, { "LastLogout", yesterday }, { "CoutinuousLoginQuantity", 4 }, { "Music", false }, { "IsEvaluated", true },
+            { "ShopList", new Dictionary<string, object> { { "4", 1 }, { "6", 1 }, { "9", 1 } } }
         };
         using (GameHarness game = new GameHarness(path => File.WriteAllText(Path.Combine(path, "GameSave", "save.json"), JsonConvert.SerializeObject(old))))
         {
@@ -106,6 +108,10 @@ public class SaveTests
             Assert.True(ManagerManager.Instance().HasDirector("101"));
             // The bonus per medal becomes shop item "10": 0.05 is 5 purchases of 1%.
             Assert.Equal(42 * 0.05f, Player.Instance().GetMedalRate(), 3);
+            // Old shop keys 4 and 6 become the warehouse items 5 and 7 with their rates (0.2 and 1);
+            // the bonus takes key 10 from old key 9.
+            Assert.Equal(new[] { "10", "5", "7" }, game.SaveData.ShopList.Keys.OrderBy(key => key).ToArray());
+            Assert.Equal("2.2X", UIMain.instance.moneyRateText.text);
             Assert.Equal(7, Player.Instance().Diamond);
             Assert.Equal(6, game.SaveData.GuideId);
             Assert.False(game.SaveData.Music);
@@ -115,9 +121,11 @@ public class SaveTests
             // A prestige-ready city reads its reset count, as the start did for the tab's mark.
             Assert.True(BattleData.Instance().IsReset());
 
-            game.Run("focus off");
+            // The converted save is written at once: a restart after quitting with no focus loss
+            // keeps it.
             game.Restart();
             game.Main();
+            Assert.Equal("2.2X", UIMain.instance.moneyRateText.text);
             Assert.Equal(42f, Player.Instance().Medal);
             Assert.Equal(2, CityManager.Instance().GetCities().Count);
             Assert.Equal(14, game.City.data.level);
