@@ -42,7 +42,8 @@ public static class AwardLogic
     {
         if (type == AwardPanelType.Offline)
         {
-            return CityManager.Instance().GetActiveCity().GetOfflineMoney();
+            // GetOfflineMoney holds the VIP factor; the panel shows and GetAward pays it on the base.
+            return CityManager.Instance().GetActiveCity().GetOfflineMoney() / (Player.Instance().VIP ? 1.2f : 1f);
         }
         return InvestorData.Instance().GetInvestorAward();
     }
@@ -66,8 +67,7 @@ public static class AwardLogic
         CityData city = CityManager.Instance().GetActiveCity();
         if (type == AwardPanelType.Offline)
         {
-            // The panel shows and pays the VIP bonus of 20% on top of GetOfflineMoney, which
-            // already holds the VIP factor.
+            // The VIP bonus of 20% on top of the base amount, as the panel shows it.
             if (Player.Instance().VIP)
             {
                 money *= 1.2f;

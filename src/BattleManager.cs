@@ -90,7 +90,8 @@ public class BattleManager : MonoBehaviour
                 UIManager.Instance().Open("AwardPanel", AwardPanelType.Offline);
             }
 
-            if (GoogleMobileAdsHelper.instance.IsInterstitialReady())
+            // As in AdsLogic.ShowInterstitial, a VIP or NoAds player sees none.
+            if (GoogleMobileAdsHelper.instance.IsInterstitialReady() && !Player.Instance().VIP && !Player.Instance().NoAds)
             {
                 DateTime now = DateTime.Now;
                 // The interstitial is shown only if at least one minute has passed since

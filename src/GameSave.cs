@@ -142,8 +142,9 @@ public class GameSave
                 tempDic.Add("Rate", float.Parse(shopRows[0]["Vaule"]));
             tempShopList.Add(shopKey, tempDic);
         }
-        // This converts a fraction to whole units. For example, 0.05 becomes 5.
-        float bonusPerFame = Mathf.RoundToInt(oldData.BounsPerFame / 0.01f);
+        // This converts a fraction to purchases of 0.01 above the base 0.01. For example, 0.05
+        // becomes 4.
+        float bonusPerFame = Mathf.RoundToInt(oldData.BounsPerFame / 0.01f) - 1;
         Dictionary<string, float> tempDic2 = new Dictionary<string, float>()
         {
             {"BonusPerFame", bonusPerFame}

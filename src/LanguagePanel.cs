@@ -27,8 +27,8 @@ public class LanguagePanel : BaseUI
     protected override void OnShow(params object[] param)
     {
         base.OnShow(param);
-        // Setting isOn here also fires onValueChanged, so showing the panel reapplies the saved
-        // language and closes it again through OnToggleEvent.
+        // Setting isOn here also fires onValueChanged; OnToggleEvent leaves the saved language
+        // alone, so the panel stays open.
         SetToggleIsOn();
     }
 
@@ -65,8 +65,8 @@ public class LanguagePanel : BaseUI
     private void OnToggleEvent(Toggle toggle, bool value)
     {
         // Toggles in a group also report the one being switched off; only the newly selected one
-        // should act.
-        if (!value)
+        // should act, and the saved language that OnShow switches on is not applied again.
+        if (!value || toggle.name == GameSave.Instance().saveData.Language)
         {
             return;
         }

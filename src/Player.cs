@@ -164,11 +164,11 @@ public class Player
     private float GetFameRate()
     {
         Dictionary<string, float> shopItem = new Dictionary<string, float>();
-        // Shop item "10" with BonusPerFame 5 gives 0.05 per medal, and without that item it is
-        // 0.01.
+        // Shop item "10" with BonusPerFame 5 (five purchases) gives 0.06 per medal, and without
+        // that item it is 0.01.
         if (shopList.TryGetValue("10", out shopItem))
         {
-            return shopItem["BonusPerFame"] * .01f;
+            return .01f + shopItem["BonusPerFame"] * .01f;
         }
         return .01f;
     }

@@ -68,7 +68,8 @@ public class ShopManager
     {
         for (int i = 0; i < this.m_ShopDic.Count; i++)
         {
-            if (this.m_ShopDic[i].ShopType == ShopTag.Crystal)
+            // The store's director is sold for real money beside the crystals.
+            if (this.m_ShopDic[i].ShopType == ShopTag.Crystal || this.m_ShopDic[i].ShopType == ShopTag.Director)
             {
                 this.m_CrystalDic.Add(this.m_ShopDic[i]);
             }

@@ -167,6 +167,12 @@ public class GuideAndAwardTests
             // A short absence gives no award.
             game.Run("click closeBtn", "wait 0.5", "focus off", "wait 5", "focus on", "wait 0.5");
             Assert.Null(game.Panel<AwardPanel>("AwardPanel"));
+
+            // A VIP is shown the base plus its 20 % and paid that once.
+            Player.Instance().SetVIP(true);
+            Return(game, 3);
+            Assert.Equal("1.08K+<color=#FDBA02>216</color>", game.Panel<AwardPanel>("AwardPanel").moneyText.text);
+            AssertClaim(game, "closeBtn", OfflineAward * 1.2);
             Assert.Empty(Engine.Exceptions);
         }
     }

@@ -106,7 +106,7 @@ public class SaveTests
             Assert.Equal(1, StageManager.Instance().GetStage("11").advance);
             Assert.Equal(2, ManagerManager.Instance().GetWorker("1").level);
             Assert.True(ManagerManager.Instance().HasDirector("101"));
-            // The bonus per medal becomes shop item "10": 0.05 is 5 purchases of 1%.
+            // The bonus per medal becomes shop item "10": 0.05 is the base 1% and 4 purchases of 1%.
             Assert.Equal(42 * 0.05f, Player.Instance().GetMedalRate(), 3);
             // Old shop keys 4 and 6 become the warehouse items 5 and 7 with their rates (0.2 and 1);
             // the bonus takes key 10 from old key 9.

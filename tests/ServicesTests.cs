@@ -51,7 +51,7 @@ public class ServicesTests
     [Fact]
     public void StorePurchaseGrantsNothingUnpaidAndTheProductWhenApproved()
     {
-        using (GameHarness game = new GameHarness())
+        using (GameHarness game = new GameHarness(GameHarness.Progress(1, 15, 1)))
         {
             game.Main();
             Purchaser.instance.BuyProductID("diamonds_100");
@@ -59,7 +59,9 @@ public class ServicesTests
             Assert.Equal(0, Player.Instance().Diamond);
             Assert.False(Player.Instance().NoAds);
 
-            game.Run("click DiamondPlusBtn");
+            // The store's director is on the crystal tab.
+            game.Run("click DiamondPlusBtn", "click 107/buyBtn");
+            Assert.False(ManagerManager.Instance().HasDirector("107"));
             try
             {
                 UnityPurchasing.ApprovePurchasesInTests = true;
@@ -70,6 +72,8 @@ public class ServicesTests
                 Assert.True(Player.Instance().NoAds);
                 Assert.True(Player.Instance().IsBuyNonConsumable("15"));
                 Assert.Null(Commands.Resolve("CrystalScrollView/Content/15"));
+                game.Run("click 107/buyBtn");
+                Assert.True(StageManager.Instance().GetStage("1").managerList[ManagerType.Director].ContainsKey("107"));
             }
             finally
             {

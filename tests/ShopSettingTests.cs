@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -56,21 +57,33 @@ public class ShopSettingTests
     [Fact]
     public void BuyingBoostersWithDiamondsGrantsThem()
     {
-        using (GameHarness game = new GameHarness(save => save.Diamond = 100))
+        using (GameHarness game = new GameHarness(save =>
+        {
+            save.Diamond = 300;
+            save.Medal = 2000;
+            save.City["1"] = GameHarness.CityEntry(15, 1, DateTime.Now);
+            save.City["2"] = GameHarness.CityEntry(0, 1, DateTime.Now);
+        }))
         {
             UIMain main = game.Main();
             game.Run("click MoneyPlusBtn");
             // Money: 600 seconds of income, or the plain 600 while the city earns nothing.
             game.Run("click 1/buyBtn");
-            Assert.Equal(90, Player.Instance().Diamond);
+            Assert.Equal(290, Player.Instance().Diamond);
             Assert.Equal(615, game.City.data.money, 3);
             // Warehouse money is bought once: it raises the rate and its card is hidden.
             game.Run("click 5/buyBtn");
-            Assert.Equal(40, Player.Instance().Diamond);
+            Assert.Equal(240, Player.Instance().Diamond);
             Assert.True(Player.Instance().IsBuyNonConsumable("5"));
             Assert.Equal("1.2X", main.moneyRateText.text);
             Assert.Null(Commands.Resolve("BoosterScrollView/Content/5"));
-            Assert.Equal("40", ScreenText("diamondText").text);
+            Assert.Equal("240", ScreenText("diamondText").text);
+
+            // Each bonus per medal adds 1% to the base 1%: 2000 medals rate 40 after the first.
+            Assert.Equal(20, Player.Instance().GetMedalRate(), 3);
+            game.Run("click 10/buyBtn");
+            Assert.Equal(40, Player.Instance().Diamond);
+            Assert.Equal(40, Player.Instance().GetMedalRate(), 3);
             Assert.Empty(Engine.Exceptions);
         }
     }
@@ -117,6 +130,16 @@ public class ShopSettingTests
             game.Run("click SettingPanel/CloseBtn");
             Assert.Null(game.Panel<SettingPanel>("SettingPanel"));
             Assert.False(main.settingToggle.isOn);
+
+            // After a start in German the picker opens on its flag and stays open.
+            game.Run("focus off");
+            game.Restart();
+            game.Main();
+            game.Run("click SettingToggle", "click LanguageBtn");
+            Assert.True(game.Panel<LanguagePanel>("LanguagePanel").flag_De.isOn);
+            game.Run("click En");
+            Assert.Equal("En", game.SaveData.Language);
+            Assert.Null(game.Panel<LanguagePanel>("LanguagePanel"));
             Assert.Empty(Engine.Exceptions);
         }
     }

@@ -354,6 +354,13 @@ public class WarehouseTests
             bool called = false;
             Assert.False(Offered(game, "Map", null, () => called = true));
             Assert.True(called);
+
+            // Nor on a return after a long absence.
+            game.Run("focus off");
+            game.SaveData.LastLogout = DateTime.Now.AddHours(-2);
+            AppsFlyer.Sent.Clear();
+            game.Run("focus on", "wait 1");
+            Assert.DoesNotContain(AppsFlyer.Sent, sent => sent.StartsWith("ad_open"));
             Assert.Empty(Engine.Exceptions);
         }
     }
