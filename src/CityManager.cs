@@ -116,8 +116,8 @@ public class CityManager
         {
             CityData cityData = _cityDic[cityID];
             cityData.Reset();
-            // The reset count goes to the active city, which may differ from cityID.
-            GetActiveCity().AddResetQuantity();
+            // The reset count goes to the city that was reset, which may differ from the active city.
+            cityData.AddResetQuantity();
             ChangeResetCitySprite();
         }
     }

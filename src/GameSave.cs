@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -139,7 +140,7 @@ public class GameSave
             string shopKey = (int.Parse(kvp.Key) + 1).ToString();
             List<Dictionary<string, string>> shopRows = GameData.getRecords("Shop", new string[] { "ItemID", shopKey, "ProductType", "WarehouseMoney" });
             if (shopRows.Count > 0)
-                tempDic.Add("Rate", float.Parse(shopRows[0]["Vaule"]));
+                tempDic.Add("Rate", float.Parse(shopRows[0]["Vaule"], CultureInfo.InvariantCulture));
             tempShopList.Add(shopKey, tempDic);
         }
         // This converts a fraction to purchases of 0.01 above the base 0.01. For example, 0.05

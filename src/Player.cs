@@ -310,6 +310,7 @@ public class Player
     public void SetDailyLogin()
     {
         GameSave.Instance().saveData.Day++;
+        Day = GameSave.Instance().saveData.Day;
     }
 
     // 更新Vip免费补给时间次数

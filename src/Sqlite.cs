@@ -21,7 +21,10 @@ public class Sqlite
 
 	public Sqlite(string path)
 	{
-		OpenDB(path);
+		string openError = OpenDB(path);
+		if (openError != string.Empty) {
+			throw new Exception(openError);
+		}
 	}
 
 	/// <summary>
@@ -66,6 +69,12 @@ public class Sqlite
 
 	public SqliteDataReader ExecuteQuery(string query)
 	{
+		if (_command != null) {
+			_command.Dispose ();
+		}
+		if (_reader != null) {
+			_reader.Close ();
+		}
 		_command = _connection.CreateCommand ();
 		_command.CommandText = query;
 		_reader = _command.ExecuteReader ();
@@ -95,7 +104,7 @@ public class Sqlite
 		}
 		query += (" WHERE " + conditions[0]);
 		for (int i = 1; i < conditions.Length; i++) {
-			query += (", " + conditions[i]);
+			query += (" and " + conditions[i]);
 		}
 
 		Debug.Log ("update query:" + query);
@@ -126,6 +135,9 @@ public class Sqlite
 			query += (" where " + condition);
 		}
 
+		if (_command != null) {
+			_command.Dispose ();
+		}
 		_command = _connection.CreateCommand ();
 		_command.CommandText = query;
 		SqliteDataReader reader = _command.ExecuteReader ();

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 
 public class Worker
 {
@@ -19,15 +20,15 @@ public class Worker
         Dictionary<string, string> record = (Dictionary<string, string>)GameData.getRecord("Worker", id);
         _res = record["Res"];
         _hasGoods = !GameData.isNull(record["Action2"]);
-        _speed = float.Parse(record["Speed"]);
-        _interval = float.Parse(record["Interval"]);
+        _speed = float.Parse(record["Speed"], CultureInfo.InvariantCulture);
+        _interval = float.Parse(record["Interval"], CultureInfo.InvariantCulture);
         var stageArr = record["ProductPipeline"].Split('|');
         _minStage = int.Parse(stageArr[0]);
         _maxStage = int.Parse(stageArr[1]);
 
         _dropMoneyTimes = int.Parse(record["Times"]);
-        _dropRate = float.Parse(record["DropRate"]);
-        _moneyRate = float.Parse(record["MoneyRate"]);
+        _dropRate = float.Parse(record["DropRate"], CultureInfo.InvariantCulture);
+        _moneyRate = float.Parse(record["MoneyRate"], CultureInfo.InvariantCulture);
     }
 
     public string GetRes()

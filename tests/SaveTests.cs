@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Assets.SimpleAndroidNotifications;
 using Newtonsoft.Json;
 using UnityEngine;
@@ -90,6 +92,17 @@ public class SaveTests
         };
         using (GameHarness game = new GameHarness(path => File.WriteAllText(Path.Combine(path, "GameSave", "save.json"), JsonConvert.SerializeObject(old))))
         {
+            // The conversion runs on a device whose decimal separator is a comma.
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                GameSave.Instance();
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
             game.Main();
             Assert.False(File.Exists(Path.Combine(game.DataPath, "GameSave", "save.json")));
             // Bought medals merge into the medals; one city per ten products, each with the old
@@ -148,6 +161,27 @@ public class SaveTests
         Assert.Empty(GameData.getRecords("Worker", new[] { "ProductPipeline", "01" }));
         Assert.Equal("100", GameData.getRecord("City", "2")["SeedMoney"]);
         Assert.Null(GameData.getRecord("City", "02"));
+    }
+
+    [Fact]
+    public void SqliteUpdateChangesTheRowsThatMatchEveryCondition()
+    {
+        string path = Path.Combine(Path.GetTempPath(), "sqlite-test-" + Guid.NewGuid().ToString("N") + ".db");
+        Sqlite db = new Sqlite("data source=" + path);
+        try
+        {
+            db.ExecuteQuery("CREATE TABLE Stage (ID TEXT, City TEXT, Level TEXT)");
+            db.InsertInto("Stage", new[] { "'1'", "'1'", "'1'" });
+            db.InsertInto("Stage", new[] { "'2'", "'1'", "'1'" });
+            db.InsertInto("Stage", new[] { "'1'", "'2'", "'1'" });
+            db.Update("Stage", new[] { "Level = '5'" }, new[] { "ID = '1'", "City = '1'" });
+            Assert.Equal(new[] { "5", "1", "1" }, db.readData("Stage").ConvertAll(row => row["Level"]).ToArray());
+        }
+        finally
+        {
+            db.Close();
+            File.Delete(path);
+        }
     }
 
     [Fact]
