@@ -117,6 +117,10 @@ public static class AdsLogic
         }
         if (!isShow)
         {
+            if (callback != null)
+            {
+                callback();
+            }
             return;
         }
         if (GoogleMobileAdsHelper.instance.IsInterstitialReady() && s_isShowAds)

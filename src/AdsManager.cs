@@ -11,6 +11,11 @@ public class AdsManager : MonoBehaviour
     {
         if (instance == null)
             instance = this;
+        else if (instance != this)
+        {
+            Destroy(gameObject);
+            return;
+        }
         DontDestroyOnLoad(this.gameObject);
     }
 

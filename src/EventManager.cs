@@ -94,7 +94,7 @@ public class EventManager
 					var packArr = (object[]) _eventArr[i];
 					_dispatch (packArr);
 				}
-				_eventArr.Clear ();
+				_eventArr.RemoveRange (0, len);
 			}
 		}
 	}

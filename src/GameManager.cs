@@ -13,6 +13,11 @@ public class GameManager : MonoBehaviour
         {
             _instance = this;
         }
+        else if(_instance != this)
+        {
+            Destroy(gameObject);
+            return;
+        }
         // Persists across scene loads so the event queue keeps running.
         DontDestroyOnLoad(gameObject);
         Application.targetFrameRate = 60;

@@ -35,6 +35,11 @@ public class GoogleMobileAdsHelper : MonoBehaviour
             // scene loads.
             if (instance == null)
                 instance = this;
+            else if (instance != this)
+            {
+                Destroy(this);
+                return;
+            }
             DontDestroyOnLoad(gameObject);
         }
 

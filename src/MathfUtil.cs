@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 public static class MathfUtil {
@@ -7,7 +8,7 @@ public static class MathfUtil {
 		// Handles values printed in exponent form, e.g. 1.5E+20 gives log10(1.5) + 20 ≈ 20.18.
 		string[] fs = f.ToString().Split(new char[]{'E'});	
 		if(fs.Length > 1){
-			return Mathf.Log(float.Parse(fs[0]), 10) + int.Parse(fs[1].Substring(1));
+			return Mathf.Log(float.Parse(fs[0]), 10) + int.Parse(fs[1]);
 		}
 		return Mathf.Log(float.Parse(fs[0]), 10);
 	}
@@ -17,10 +18,10 @@ public static class MathfUtil {
 	{
 		// Splits p into integer and fraction, e.g. p = 20.3 gives 10^0.3 ≈ 1.995, so the result is
 		// about 1.995E+20.
-		string[] values = p.ToString().Split(new char[]{'.'});
+		string[] values = p.ToString(CultureInfo.InvariantCulture).Split(new char[]{'.'});
 		if(values.Length > 1){
-			return double.Parse(Mathf.Pow(10, float.Parse("0." + values[1])).ToString() + "E+" + (int.Parse(values[0]) + f));
+			return double.Parse(Mathf.Pow(10, float.Parse((p < 0 ? "-0." : "0.") + values[1], CultureInfo.InvariantCulture)).ToString(CultureInfo.InvariantCulture) + "E" + (int.Parse(values[0], CultureInfo.InvariantCulture) + f).ToString(CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
 		}
-		return double.Parse("1E+" + (int.Parse(values[0]) + f));
+		return double.Parse("1E" + (int.Parse(values[0], CultureInfo.InvariantCulture) + f).ToString(CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
 	}
 }

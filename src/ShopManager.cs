@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -154,7 +155,7 @@ public class ShopManager
             // Popups are suppressed while purchases are being restored, so a restore does not show
             // one popup per product.
             if (!Purchaser.instance.isRestore)
-                UIManager.Instance().Open("PopupPanel", "UnlockEffect", null, null, icon, StringUtil.MoneyFormat(money, true));
+                UIManager.Instance().Open("PopupPanel", "UnlockEffect", null, null, icon, StringUtil.MoneyFormat((money == 0 ? Convert.ToDouble(_data.Vaule) : money), true));
         }
         catch (Exception) { }
 
@@ -166,11 +167,11 @@ public class ShopManager
         {
             Player.Instance().SetShopList(_data.Id, ProductsType.WarehouseMoney.ToString());
             // Vaule is a fraction, e.g. 0.5 shows as "+50 %" with P0 formatting.
-            Player.Instance().SetShopList(_data.Id, "Rate", float.Parse(_data.Vaule));
+            Player.Instance().SetShopList(_data.Id, "Rate", float.Parse(_data.Vaule, CultureInfo.InvariantCulture));
             Player.Instance().SetMoneyRate();
             Sprite icon = ResManager.LoadShopSprite(_data.Icon);
             if (!Purchaser.instance.isRestore)
-                UIManager.Instance().Open("PopupPanel", "UnlockEffect", null, null, icon, "+" + float.Parse(_data.Vaule).ToString("P0"));
+                UIManager.Instance().Open("PopupPanel", "UnlockEffect", null, null, icon, "+" + float.Parse(_data.Vaule, CultureInfo.InvariantCulture).ToString("P0"));
         }
         catch (Exception)
         { throw; }
@@ -182,7 +183,7 @@ public class ShopManager
         {
             // Prestige reward is current medals times Vaule, floored, never below 100; e.g. 250
             // medals at 0.2 gives 50, raised to 100.
-            int medal = Mathf.FloorToInt(Player.Instance().Medal * float.Parse(_data.Vaule));
+            int medal = Mathf.FloorToInt(Player.Instance().Medal * float.Parse(_data.Vaule, CultureInfo.InvariantCulture));
             if (medal < 100)
                 medal = 100;
 

@@ -19,6 +19,9 @@ public class SoundManager : MonoBehaviour {
 	{
 		if(instance == null){
 			instance = this;
+		}else if(instance != this){
+			Destroy(gameObject);
+			return;
 		}
 		DontDestroyOnLoad (gameObject);
 	}

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public static class StringUtil {
@@ -38,7 +39,7 @@ public static class StringUtil {
 	// 返回格式化的金钱表示
 	public static string MoneyFormat(double money, bool hasDecimal = true){
 		// Only the integer digits are used. The suffix index is (digits − 1) / 3.
-		string[] valur = money.ToString("F").Split(new char[]{'.'});
+		string[] valur = money.ToString("F", CultureInfo.InvariantCulture).Split(new char[]{'.'});
 		int fLength = valur[0].Length;
 		// Values under 1000 are rounded and shown without a suffix.
 		if(fLength <= 3)
@@ -75,11 +76,11 @@ public static class StringUtil {
 	
 	// 返回格式化的时间表示
 	public static string CountdownFormatHMSM(float seconds){
-		// For 3725.46 seconds this gives "01:02:05.5". The last digit is tenths of a second.
+		// For 3725.46 seconds this gives "01:02:05.4". The last digit is tenths of a second.
 		int hour = Mathf.FloorToInt(seconds / 3600);
 		int minute = Mathf.FloorToInt(seconds / 60) % 60;
 		int second = Mathf.FloorToInt(seconds % 60);
-		int msecond = Mathf.RoundToInt(seconds * 10) % 10;
+		int msecond = Mathf.FloorToInt(seconds * 10) % 10;
 		return TimeIntToString(hour) + ":" + TimeIntToString(minute) + ":" + TimeIntToString(second) + "." + msecond;
 	}
 	

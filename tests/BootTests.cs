@@ -32,4 +32,19 @@ public class BootTests
             Assert.Equal("Click", sound.GetComponent<AudioSource>().clip.name);
         }
     }
+
+    [Fact]
+    public void AnEventDispatchedByACallbackRunsOnTheNextFrame()
+    {
+        using (GameHarness game = new GameHarness())
+        {
+            game.Main();
+            int runs = 0;
+            EventManager.Instance().Register("first", args => EventManager.Instance().Dispatch("second"));
+            EventManager.Instance().Register("second", args => runs++);
+            EventManager.Instance().Dispatch("first");
+            game.Wait(0.1f);
+            Assert.Equal(1, runs);
+        }
+    }
 }

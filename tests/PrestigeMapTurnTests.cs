@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
@@ -119,9 +120,21 @@ public class PrestigeMapTurnTests
         using (GameHarness game = new GameHarness(s => { Progressed(s); s.StatisticsByCity["1"]["totalMoney"] = 1e6; }))
         {
             game.Main();
-            game.Run("click PrestigeToggle", "wait 2");
+            // On a device with a decimal comma.
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                game.Run("click PrestigeToggle", "wait 2");
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
             PrestigePanel panel = game.Panel<PrestigePanel>("PrestigePanel");
             Assert.Equal("169", Text(panel, "All/Back/Prestige/ResetMedalText"));
+            // 300 medals need 2e7 earned.
+            Assert.Equal("20M", Text(panel, "All/Back/Prestige/ResetMoneyText"));
             Assert.False(panel.transform.Find("All/Back/Prestige/ResetBtn").GetComponent<Button>().interactable);
             game.Run("click ResetBtn", "wait 1");
             Assert.False(Active(panel, "All/Back/Sell"));

@@ -334,7 +334,9 @@ public class WarehouseTests
             Assert.False(Offered(game, "Investor", AwardPanelType.Offline));
             Assert.True(Offered(game, "Stage", "1"));
             Assert.False(Offered(game, "Stage", "2"));
-            Assert.False(Offered(game, "Task", null));
+            called = false;
+            Assert.False(Offered(game, "Task", null, () => called = true));
+            Assert.True(called);
 
             // The second stage unlocked in all: the unlock asks for one.
             game.Run("click UnlockBtn", "wait 0.2");
