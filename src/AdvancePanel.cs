@@ -111,8 +111,8 @@ public class AdvancePanel : BaseUI
         {
             isRotating = true;
             int tmp = AdvanceLogic.Advance(ppData.tmpl["Advance"]);
-            // If Advance returns 0 or less, no spin starts and isRotating is never cleared, so
-            // later advances stay blocked until the panel is reopened.
+            // If Advance returns 0 or less, no spin starts, so isRotating is cleared at once.
+            isRotating = tmp > 0;
             if (tmp > 0)
             {
                 StartRotate(tmp);

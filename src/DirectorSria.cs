@@ -152,6 +152,7 @@ public class DirectorItemViewHolder : BaseItemViewsHolder
         headBackImg.sprite = ResManager.workerRes["LvBack" + data.headBg];
         switch (data.stageType)
         {
+            case DirectorStageType.Stage:
             case DirectorStageType.Special:
             case DirectorStageType.SpecialLast:
                 string text = "                ";

@@ -48,17 +48,17 @@ public class EffectPanel : BaseUI {
         }
         else
         {
-            // Only the most recent one-off effect is tracked, so a second one started before the
-            // first ends replaces the reference that OnHideEffect despawns.
+            // Each one-off effect despawns its own instance when it finishes.
             effectTransform = effectPool.Spawn(name, transform);
-            effectTransform.GetComponent<BaseEffect>().Play(para, OnHideEffect);
+            Transform effect = effectTransform;
+            effectTransform.GetComponent<BaseEffect>().Play(para, () => OnHideEffect(effect));
         }
         
     }
 
-    private void OnHideEffect()
+    private void OnHideEffect(Transform effect)
     {
-        effectPool.Despawn(effectTransform);
+        effectPool.Despawn(effect);
     }
 
 

@@ -21,6 +21,7 @@ public class EvaluatePanel : BaseUI
     {
         base.OnShow(param);
 
+        index = 0;
         for (int i = 0; i < stars.Length; i++)
         {
             stars[i].SetActive(false);

@@ -41,6 +41,7 @@ public class FactorySriaAdapter : SRIA<FactoryParams, FactoryViewsHolder>
         topBtn.gameObject.SetActive(false);
         // Content shorter than the viewport cannot scroll, so the bottom button starts hidden.
         if (GetContentSize() < _Params.viewport.GetComponent<RectTransform>().rect.height) bottomBtn.gameObject.SetActive(false);
+        isBottomShow = bottomBtn.gameObject.activeSelf;
         ScrollPositionChanged += OnScroll;
     }	
 
@@ -88,6 +89,7 @@ public class FactorySriaAdapter : SRIA<FactoryParams, FactoryViewsHolder>
         {
             bottomBtn.gameObject.SetActive(false);
             topBtn.gameObject.SetActive(false);
+            isTopShow = isBottomShow = false;
             return;
         }
         // The value here is 1 at the top and 0 at the bottom: the top button shows below 1 and the

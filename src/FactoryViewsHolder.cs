@@ -318,7 +318,7 @@ public class FactoryViewsHolder : BaseItemViewsHolder
             targetBox.gameObject.SetActive(false);
             light.gameObject.SetActive(true);
             light.localEulerAngles = Vector3.zero;
-            light.DORotate(Vector3.forward * 2000, 2.7f, RotateMode.Fast).SetEase(Ease.Linear);
+            light.DORotate(Vector3.forward * 2000, 2.7f, RotateMode.FastBeyond360).SetEase(Ease.Linear);
 
             targetBox.localScale = Vector3.zero;
 
@@ -1109,6 +1109,7 @@ public class FactoryViewsHolder : BaseItemViewsHolder
                                   // Killing every tween on the worker stops the endless bob before
                                   // the next walk starts its own; otherwise bobs would stack up.
                                   t.DOKill(false);
+                                  managerMovingTweenerList.RemoveAll(tweener => !tweener.IsPlaying());
                                   ManagerMove(t);
                               });
     }

@@ -523,7 +523,7 @@ public class PrestigePanel : BaseUI
     {
         // Resets the paper, the pen and the signature fill, then hides every interface so the
         // animation plays alone.
-        m_Animation.Rotate(new Vector3(0, 0, 35));
+        m_Animation.localEulerAngles = new Vector3(0, 0, 35);
         m_Animation.localPosition = new Vector3(-1000, 0, 0);
         m_Pen.transform.localPosition = new Vector3(297, -296, 0);
         m_Pen.gameObject.SetActive(false);

@@ -222,10 +222,9 @@ public static class ResManager
     public static void LoadUI()
     {
         SpriteAtlas atlas = Resources.Load<SpriteAtlas>("SpriteAtlas/ChangeUI");
-        // Assumes every sprite in this atlas is named ChangeFactoryUI_n; the three
-        // WorkerSmallHeadBack sprites below count toward spriteCount too, so extra names are
-        // looked up and any missing one is stored as null.
-        for (int i = 1; i <= atlas.spriteCount; i++)
+        // Every sprite in this atlas but the three WorkerSmallHeadBack ones below is named
+        // ChangeFactoryUI_n, so those three are left out of the count.
+        for (int i = 1; i <= atlas.spriteCount - 3; i++)
         {
             string str = "ChangeFactoryUI_" + i;
             uiRes.Add(str, atlas.GetSprite(str));

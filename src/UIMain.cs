@@ -152,6 +152,10 @@ public class UIMain : BaseUI
         SetTurntableTipsState();
         SetTurntableBtnState();
         SetEarningEfficiencyBtnState();
+        // Sequences left from an earlier InitUI (a Refresh) are killed before they are replaced.
+        mapBubbleSeq.Kill();
+        managerBubbleSeq.Kill();
+        prestigeBubbleSeq.Kill();
         mapBubbleSeq = InitBottomBubbleSequence(mapToggle);
         managerBubbleSeq = InitBottomBubbleSequence(managerToggle);
         prestigeBubbleSeq = InitBottomBubbleSequence(prestigeToggle);
@@ -182,6 +186,7 @@ public class UIMain : BaseUI
         {
             wheelList[i].transform.DOKill();
         }
+        wheelTweenerList.Clear();
 
         // The bubble sequences are built anew in each InitUI, so the old ones are killed here.
         // With AutoKill off they would otherwise remain.

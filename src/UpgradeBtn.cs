@@ -51,6 +51,16 @@ public class UpgradeBtn : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
         StartCoroutine(UIAnimationUtil.PlayFrameAnimation("Animation/Button/Button", 5, effect, .1f));
     }
 
+    // An enabled button pulses again when it is shown again.
+    void OnEnable()
+    {
+        if (isEnabled)
+        {
+            transform.DOKill();
+            transform.DOScale(scale * 1.05f, shakeInterval).SetLoops(-1, LoopType.Yoyo);
+        }
+    }
+
     /// <summary>
     /// Tweens are killed on disable so a hidden button cannot keep scaling.
     /// </summary>
@@ -61,6 +71,7 @@ public class UpgradeBtn : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
             effect.gameObject.SetActive(false);
         }
         transform.DOKill();
+        transform.localScale = scale;
     }
 
     public void OnPointerDown(PointerEventData eventData)
@@ -78,6 +89,7 @@ public class UpgradeBtn : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
     {
         if (isEnabled)
         {
+            transform.DOKill();
             transform.localScale = scale;
             transform.DOScale(scale * 1.05f, shakeInterval).SetLoops(-1, LoopType.Yoyo);
         }

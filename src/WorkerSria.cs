@@ -50,6 +50,9 @@ public class WorkerSria : SRIA<WorkerParams, WorkerItemViewHolder>
     protected override void UpdateViewsHolder(WorkerItemViewHolder newOrRecycled)
     {
         newOrRecycled.UpdateViews(_Params);
+        // Rows made or bound after OnEnable are hooked here; a row bound again is unhooked first.
+        newOrRecycled.RemoveEvent();
+        newOrRecycled.AddEvent();
     }
 
     protected override void OnBeforeRecycleOrDisableViewsHolder(WorkerItemViewHolder inRecycleBinOrVisible, int newItemIndex)

@@ -106,6 +106,23 @@ public class ManagerTests
     }
 
     [Fact]
+    public void DirectorRowOfStageTypeStageShowsItsStages()
+    {
+        using (GameHarness game = new GameHarness(path =>
+        {
+            GameHarness.WriteSave(path, Progress(5, 1000, 0, 10));
+            GameData.getRecord("Director", "101")["StageType"] = "Stage";
+        }))
+        {
+            game.Main();
+            game.Run("click ManagerToggle", "click DirectorToggle");
+            DirectorSria list = game.Panel<WorkerPanel>("WorkerPanel").directorSria;
+            Assert.Equal("                1, 2, 3", list.GetItemViewsHolder(0).stageText.text);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    [Fact]
     public void OwnedWorkerDirectorsHalveTheIntervalAndRaiseTheBubbleMoney()
     {
         using (GameHarness game = new GameHarness(save =>
@@ -171,6 +188,10 @@ public class ManagerTests
             game.Run("click WorkerPanel/workerSria/content/itemPrefab/upgradeBtn");
             Assert.Equal(0, ManagerManager.Instance().GetWorker("31").level);
             Assert.False(game.SaveData.WorkerList.ContainsKey("31"));
+            // Money earned while the list is open reaches the card: then worker 31 is hired.
+            game.Wait(30);
+            game.Run("click WorkerPanel/workerSria/content/itemPrefab/upgradeBtn");
+            Assert.Equal(1, ManagerManager.Instance().GetWorker("31").level);
 
             game.Run("click DirectorToggle", "click DiamondBtn");
             Assert.Equal(10, Player.Instance().Diamond);
