@@ -132,6 +132,17 @@ public class DirectorData : ManagerData
         {
             movingSeq.Pause();
             moneySeq.Pause();
+            // A pause before 25 s skips the cycle's removal, so the director leaves its stage here.
+            if (currentStageIndex > -1)
+            {
+                CityManager.Instance().GetActiveCity().GetStage(currentStageIndex).RemoveManager(this);
+                if (ManagerManager.Instance().OnRemoveManager != null)
+                    ManagerManager.Instance().OnRemoveManager.Invoke(currentStageIndex, this);
+            }
+        }
+        else
+        {
+            moneySeq.Pause();
         }
     }
 
@@ -171,7 +182,8 @@ public class DirectorData : ManagerData
             if (currentStageIndex > -1)
             {
                 CityManager.Instance().GetActiveCity().GetStage(currentStageIndex).AddManager(this);
-                ManagerManager.Instance().OnAddManager.Invoke(currentStageIndex, this);
+                if (ManagerManager.Instance().OnAddManager != null)
+                    ManagerManager.Instance().OnAddManager.Invoke(currentStageIndex, this);
             }
         });
         seq.AppendInterval(30);
@@ -180,7 +192,8 @@ public class DirectorData : ManagerData
             if (currentStageIndex > -1)
             {
                 CityManager.Instance().GetActiveCity().GetStage(currentStageIndex).RemoveManager(this);
-                ManagerManager.Instance().OnRemoveManager.Invoke(currentStageIndex, this);
+                if (ManagerManager.Instance().OnRemoveManager != null)
+                    ManagerManager.Instance().OnRemoveManager.Invoke(currentStageIndex, this);
             }
         });
         seq.SetLoops(-1);

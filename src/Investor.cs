@@ -63,6 +63,8 @@ public class Investor : MonoBehaviour, IPointerClickHandler
     void InvestorLeave(object[] objs)
     {
         bubbleSeq.Pause();
+        // The pause skips the bubble's own stop, so a star effect still running is stopped here.
+        if (starEffectCoroutine != null) StopCoroutine(starEffectCoroutine);
         // Resets the yoyo scale so a pulse cut off mid-loop does not leave the money icon enlarged
         // on the next visit.
         moneyImg.localScale = 0.6f * Vector3.one;

@@ -345,7 +345,7 @@ public class ManagerManager
                     {
                         string stageId = director.stages[i];
                         ProductPipeline pipeline = StageManager.Instance().GetStage(stageId);
-                        if (pipeline != null && !pipeline.IsLocked())
+                        if (pipeline != null && !pipeline.IsLocked() && OnAddManager != null)
                         {
                             OnAddManager(pipeline.index, director);
                         }
@@ -396,6 +396,9 @@ public class ManagerManager
                 break;
         }
         ProductPipeline stage = StageManager.Instance().GetStage(stageId);
-        OnManagerMoneyReady(stage.index, manager);
+        if (OnManagerMoneyReady != null)
+        {
+            OnManagerMoneyReady(stage.index, manager);
+        }
     }
 }

@@ -519,6 +519,8 @@ public class ProductFactory : MonoBehaviour
         {
             GoogleMobileAdsHelper.instance.GetRewardVideo().OnAdLoaded -= OnVideoBtnEvent;
 
+            Player.Instance().moneyEvent -= AddLockEvent;
+
             UIManager.Instance().Open("PopupPanel", new object[] { "UnlockEffect", tmpl["Material"] });
         }
     }
@@ -569,6 +571,10 @@ public class ProductFactory : MonoBehaviour
         BattleData.instance.UnlockProductPipelineWithVideo(_index, UnlockFactory);
 
         Player.Instance().moneyEvent -= AddLockEvent;
+
+        Player.Instance().levelEvent -= AddPlayerLevelEvent;
+
+        GoogleMobileAdsHelper.instance.GetRewardVideo().OnAdLoaded -= OnVideoBtnEvent;
 
         UIManager.Instance().Open("PopupPanel", new object[] { "UnlockEffect", tmpl["Material"] });
     }

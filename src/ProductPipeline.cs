@@ -73,8 +73,8 @@ public class ProductPipeline
 
 		seq.SetLoops(-1).OnUpdate(() =>
 		{
-			processTimer = seq.Elapsed();
-			processPercent = seq.ElapsedPercentage();
+			processTimer = seq.Elapsed(false);
+			processPercent = seq.ElapsedPercentage(false);
 		});
 
 		seq.Pause();

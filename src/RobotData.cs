@@ -147,8 +147,13 @@ public class RobotData
 
 	public void SetSpeedUpState(bool state)
 	{
+		// The old wait is killed; one under way goes on in the new one, which ends when the old
+		// would have, or sooner when the new wait is shorter.
+		float left = repeatSeq.IsPlaying() ? (isSpeedUp ? RobotConfig.robotRepeatInterval : RobotConfig.robotNoEffectRepeatInterval) - repeatSeq.Elapsed() : -1;
 		isSpeedUp = state;
+		repeatSeq.Kill();
 		repeatSeq = _initRepeatSeq();
+		if (left >= 0) repeatSeq.Goto(Mathf.Max(0, (isSpeedUp ? RobotConfig.robotRepeatInterval : RobotConfig.robotNoEffectRepeatInterval) - left), true);
 	}
 
 	// 停止

@@ -311,8 +311,8 @@ public class WareHouseData
 
 	public float GetTimeScale()
 	{
-		// With normalTimeScale 2, drag off and VIP on, this gives 2 / 1.5 × the robot value.
-		return (normalTimeScale + GetDragScale()) / (1 + (GetVIPScale() + GetTransferPurchaseScale()) / 100) * GetRobotScale();
+		// With normalTimeScale 2, drag off and VIP on, this gives 2 × 1.5 × the robot value.
+		return (normalTimeScale + GetDragScale()) * (1 + (GetVIPScale() + GetTransferPurchaseScale()) / 100) * GetRobotScale();
 	}
 
 	private void SetTimeScale()
@@ -331,7 +331,7 @@ public class WareHouseData
 	// 设置机器人
 	public void SetRobotState(RobotTimeScaleType robotTimeScaleType, float leftTime = 0)
 	{
-		RobotData.Instance().SetSpeedUpState(true);
+		RobotData.Instance().SetSpeedUpState(robotTimeScaleType != RobotTimeScaleType.None);
 		DebugUtil.Log("SetRobotState: " + robotTimeScaleType + "  " + leftTime);
 		RobotTimeScale = robotTimeScaleType;
 		this.data.robotType = robotTimeScaleType;

@@ -278,6 +278,8 @@ public class EconomyTests
             // 2 s to produce, 2 s on the line; level 6 sends one box.
             game.Wait(3.9f);
             Assert.Equal(goods, house.GetGoodsCount());
+            // The progress counts the second cycle only.
+            Assert.InRange(stage.processTimer, 1.8f, 2f);
             game.Wait(0.2f);
             Assert.Equal(goods + 1, house.GetGoodsCount());
             Assert.Equal(held + stage.GetProducePrice(), house.GetMoney(), 6);

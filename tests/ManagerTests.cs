@@ -244,6 +244,40 @@ public class ManagerTests
             game.Wait(61);
             game.Run("click VIP", "click drawDiamondBtn", "wait 1");
             Assert.Equal(20, Player.Instance().Diamond);
+
+            // VIP ships 50% faster.
+            game.Run("click TransferUpgradeBtn");
+            Assert.Equal("1.5X", game.Panel<StrengthenPanel>("StrengthenPanel").speedText.text);
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+
+    [Fact]
+    public void VipDirectorsLeaveTheirStagesWhenTheCityIsLeft()
+    {
+        using (GameHarness game = new GameHarness(save =>
+        {
+            Progress(6, 1000, 0, 10, 5, 1)(save);
+            save.City["2"] = GameHarness.CityEntry(500, 3, DateTime.Now);
+            save.ProductList["11"] = new Dictionary<string, object> { { "level", 2 }, { "advance", 1 } };
+        }))
+        {
+            game.Main();
+            UnityPurchasing.ApprovePurchasesInTests = true;
+            try
+            {
+                Purchaser.instance.BuyProductID("vip_weekly");
+            }
+            finally
+            {
+                UnityPurchasing.ApprovePurchasesInTests = false;
+            }
+            game.Wait(1);
+            Assert.Contains(new[] { "1", "2", "3" }, id => OnStage(id, ManagerType.Director, "9998"));
+
+            // Left 1 s into its 25 s on a stage.
+            game.Run("click MapToggle", "wait 1", "click City2/Go", "wait 0.5");
+            Assert.DoesNotContain(new[] { "1", "2", "3" }, id => OnStage(id, ManagerType.Director, "9998") || OnStage(id, ManagerType.Director, "9999"));
             Assert.Empty(Engine.Exceptions);
         }
     }

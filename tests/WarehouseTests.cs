@@ -176,6 +176,11 @@ public class WarehouseTests
             Assert.Equal(RobotTimeScaleType.None, WareHouse.RobotTimeScale);
             Assert.Equal(1f, ShippingSpeed(), 3);
             Assert.False(main.transferCountDownUI.activeSelf);
+
+            // Stopped, as when the city is left, the robot's next visit waits.
+            RobotData.Instance().Stop();
+            game.Wait(40);
+            Assert.False(RobotData.Instance().IsTransferRobotReady());
             Assert.Empty(Engine.Exceptions);
         }
     }
