@@ -55,8 +55,8 @@ public class DirectorData : ManagerData
         {
             price = int.Parse(tmpl["Price"]);
         }
-        // Only Stage and SpecialLast directors read a stage list, written as ids separated by '|'.
-        if (stageType == DirectorStageType.Stage || stageType == DirectorStageType.SpecialLast)
+        // Only Stage, Special and SpecialLast directors read a stage list, written as ids separated by '|'.
+        if (stageType == DirectorStageType.Stage || stageType == DirectorStageType.Special || stageType == DirectorStageType.SpecialLast)
         {
             string[] stageArray = tmpl["Stage"].Split('|');
             for (int i = 0; i < stageArray.Length; i++)

@@ -106,18 +106,20 @@ public class ManagerTests
     }
 
     [Fact]
-    public void DirectorRowOfStageTypeStageShowsItsStages()
+    public void DirectorRowsOfStageTypeStageAndSpecialShowTheirStages()
     {
         using (GameHarness game = new GameHarness(path =>
         {
             GameHarness.WriteSave(path, Progress(5, 1000, 0, 10));
             GameData.getRecord("Director", "101")["StageType"] = "Stage";
+            GameData.getRecord("Director", "102")["StageType"] = "Special";
         }))
         {
             game.Main();
             game.Run("click ManagerToggle", "click DirectorToggle");
             DirectorSria list = game.Panel<WorkerPanel>("WorkerPanel").directorSria;
             Assert.Equal("                1, 2, 3", list.GetItemViewsHolder(0).stageText.text);
+            Assert.Equal("                4, 5, 6, 7", list.GetItemViewsHolder(1).stageText.text);
             Assert.Empty(Engine.Exceptions);
         }
     }
