@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using System.Globalization;
 /// <summary>
 /// 提升逻辑
 /// </summary>
@@ -27,7 +28,7 @@ public static class AdvanceLogic
         Dictionary<string, string> data = GameData.getRecord("ProductAdvance", advanceId);
         for (int i = 1; i <= 6; ++i)
         {
-            float odds = float.Parse(data["Weight" + i]);
+            float odds = float.Parse(data["Weight" + i], CultureInfo.InvariantCulture);
             oddsTotal += odds;
             KeyValuePair<int, float> keyValue = new KeyValuePair<int, float>(i, oddsTotal);
             randomList.Add(keyValue);
@@ -37,7 +38,7 @@ public static class AdvanceLogic
     public static double GetAdvanceMoney(string advanceId)
     {
         Dictionary<string, string> data = GameData.getRecord("ProductAdvance", advanceId);
-        return double.Parse(data["Cost"]) * Mathf.Pow(float.Parse(data["Rate"]), advanceCount);
+        return double.Parse(data["Cost"], CultureInfo.InvariantCulture) * Mathf.Pow(float.Parse(data["Rate"], CultureInfo.InvariantCulture), advanceCount);
     }
 
     public static void GetAdvanceAward(string advanceId, int index)
@@ -47,11 +48,11 @@ public static class AdvanceLogic
         {
             if (Player.Instance().VIP)
             {
-                progress += float.Parse(data["Item" + index]) * 2;
+                progress += float.Parse(data["Item" + index], CultureInfo.InvariantCulture) * 2;
             }
             else
             {
-                progress += float.Parse(data["Item" + index]);
+                progress += float.Parse(data["Item" + index], CultureInfo.InvariantCulture);
             }
 
             if (ProgressEvent != null)
@@ -61,7 +62,7 @@ public static class AdvanceLogic
         }
         else
         {
-            double moneyAward = GetAdvanceMoney(advanceId) * float.Parse(data["Item" + index]);
+            double moneyAward = GetAdvanceMoney(advanceId) * float.Parse(data["Item" + index], CultureInfo.InvariantCulture);
             CityManager.Instance().GetActiveCity().AddMoney(moneyAward);
         }
         AddCount();

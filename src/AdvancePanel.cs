@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class AdvancePanel : BaseUI
 {
@@ -86,7 +87,7 @@ public class AdvancePanel : BaseUI
         {
             // Shows the multiplier times the base Cost, for example Item1 = 2 with Cost 500 shows
             // 1000.
-            moneyTexts[i].text = StringUtil.MoneyFormat(double.Parse(advanceTmpl["Item" + (2 * i + 1)]) * double.Parse(advanceTmpl["Cost"]));
+            moneyTexts[i].text = StringUtil.MoneyFormat(double.Parse(advanceTmpl["Item" + (2 * i + 1)], CultureInfo.InvariantCulture) * double.Parse(advanceTmpl["Cost"], CultureInfo.InvariantCulture));
         }
         // Called last, after the UI is built from the template.
         AdvanceLogic.Init(ppData.tmpl["Advance"]);
@@ -163,7 +164,7 @@ public class AdvancePanel : BaseUI
                  {
                      // After an award the prices follow AdvanceLogic's current cost, not the
                      // template Cost.
-                     moneyTexts[i].text = StringUtil.MoneyFormat(double.Parse(advanceTmpl["Item" + (2 * i + 1)]) * AdvanceLogic.GetAdvanceMoney(ppData.tmpl["Advance"]));
+                     moneyTexts[i].text = StringUtil.MoneyFormat(double.Parse(advanceTmpl["Item" + (2 * i + 1)], CultureInfo.InvariantCulture) * AdvanceLogic.GetAdvanceMoney(ppData.tmpl["Advance"]));
                  }
                  advanceMoneyText.text = StringUtil.MoneyFormat(AdvanceLogic.GetAdvanceMoney(ppData.tmpl["Advance"]));
                  advanceBtn.gameObject.SetActive(true);
@@ -180,7 +181,7 @@ public class AdvancePanel : BaseUI
     {
         // Runs on each ProgressEvent; reaching AdvanceNum closes the panel before ppData.Advance
         // runs.
-        float progressMax = float.Parse(advanceTmpl["AdvanceNum"]);
+        float progressMax = float.Parse(advanceTmpl["AdvanceNum"], CultureInfo.InvariantCulture);
         float amount = AdvanceLogic.progress / progressMax;
         progressImage.DOFillAmount(amount, .5f).OnComplete(() =>
         {

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using System.Globalization;
 
 /// <summary>
 /// One shop item card. SetProductData must be called before Init, which reads every field from
@@ -88,7 +89,7 @@ public class BoosterView : MonoBehaviour
                 // int.Parse throws on a non-integer value.
                 double num = int.Parse(m_Data.Vaule) * CityManager.Instance().GetActiveCity().GetMoneyPerSec();
                 
-                itemValueText.text = StringUtil.MoneyFormat((num == 0) ? double.Parse(m_Data.Vaule) : num,true);
+                itemValueText.text = StringUtil.MoneyFormat((num == 0) ? double.Parse(m_Data.Vaule, CultureInfo.InvariantCulture) : num,true);
                 break;
             case ProductsType.WarehouseMoney:
                 // One-time purchases hide their card once bought; this is rechecked after each buy
@@ -96,19 +97,19 @@ public class BoosterView : MonoBehaviour
                 gameObject.SetActive(!Player.Instance().IsBuyNonConsumable(m_Data.Id));
                 DisableMoneyBack();
                 // Stored as a fraction, so 0.5 shows as 50%.
-                itemDespribe.text = string.Format("{0}%x" + LocalizationManager.Instance().GetText("50"), float.Parse(m_Data.Vaule) * 100f);
+                itemDespribe.text = string.Format("{0}%x" + LocalizationManager.Instance().GetText("50"), float.Parse(m_Data.Vaule, CultureInfo.InvariantCulture) * 100f);
                 break;
             case ProductsType.Prestige:
                 // Prestige and bonus items only appear once the player has medals and more than
                 // one city.
                 gameObject.SetActive(Player.Instance().Medal > 0 && CityManager.Instance().GetCities().Count > 1);
                 DisableMoneyBack();
-                itemDespribe.text = string.Format(LocalizationManager.Instance().GetText("51") + "+{0}%", float.Parse(m_Data.Vaule) * 100f);
+                itemDespribe.text = string.Format(LocalizationManager.Instance().GetText("51") + "+{0}%", float.Parse(m_Data.Vaule, CultureInfo.InvariantCulture) * 100f);
                 break;
             case ProductsType.BonusPerFame:
                 gameObject.SetActive(Player.Instance().Medal > 0 && CityManager.Instance().GetCities().Count > 1);
                 DisableMoneyBack();
-                itemDespribe.text = string.Format(LocalizationManager.Instance().GetText("52") + " +{0}%", float.Parse(m_Data.Vaule) * 100f);
+                itemDespribe.text = string.Format(LocalizationManager.Instance().GetText("52") + " +{0}%", float.Parse(m_Data.Vaule, CultureInfo.InvariantCulture) * 100f);
                 break;
             case ProductsType.VIP:
                 gameObject.SetActive(false);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Newtonsoft.Json;
+using System.Globalization;
 
 /// <summary>
 /// Runtime state of one city. data mirrors saveData.City[id], and each change is written back key
@@ -48,7 +49,7 @@ public class CityData
         {
             var res = GameData.getRecord("City", id);
             data = new CityDataModel {
-                money = double.Parse(res["SeedMoney"]),
+                money = double.Parse(res["SeedMoney"], CultureInfo.InvariantCulture),
                 level = 1,
                 experience = 0,
                 leaveTime = DateTime.Now,
@@ -280,7 +281,7 @@ public class CityData
     {
         //玩家配置数据
         var res = GameData.getRecord("PlayerLevel", data.level.ToString());
-        double experience = double.Parse(res["Experience"]);
+        double experience = double.Parse(res["Experience"], CultureInfo.InvariantCulture);
 
         if (data.experience >= experience)
         {
@@ -296,7 +297,7 @@ public class CityData
     {
         //玩家配置数据
         var res = GameData.getRecord("PlayerLevel", data.level.ToString());
-        double experience = double.Parse(res["Experience"]);
+        double experience = double.Parse(res["Experience"], CultureInfo.InvariantCulture);
         // This is the fraction of the current level's requirement. For example, 250 of 1000 gives
         // 0.25.
         return (float)(data.experience / experience);
@@ -354,7 +355,7 @@ public class CityData
     {
         var res = GameData.getRecord("City", id);
         data = new CityDataModel {
-            money = double.Parse(res["SeedMoney"]),
+            money = double.Parse(res["SeedMoney"], CultureInfo.InvariantCulture),
             level = 1,
             experience = 0,
             leaveTime = DateTime.Now,

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
+using System.Globalization;
 
 // 员工
 public class DirectorData : ManagerData
@@ -70,7 +71,7 @@ public class DirectorData : ManagerData
         {
 			if(!GameData.isNull(tmpl["Param" + i.ToString()]))
 			{
-		        parameters.Add(float.Parse(tmpl["Param" + i.ToString()]));
+		        parameters.Add(float.Parse(tmpl["Param" + i.ToString()], CultureInfo.InvariantCulture));
 			}
 		}
 

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using DG.Tweening;
 using System;
+using System.Globalization;
 
 public class InvestorData
 {
@@ -142,7 +143,7 @@ public class InvestorData
         }
         else
         {
-            return money * float.Parse(tmpl["MoneyRate"]) * BattleConfig.offlineParam;
+            return money * float.Parse(tmpl["MoneyRate"], CultureInfo.InvariantCulture) * BattleConfig.offlineParam;
         }
     }
 

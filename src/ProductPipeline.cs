@@ -2,6 +2,7 @@ using DG.Tweening;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using System.Globalization;
 
 
 /// <summary>
@@ -47,7 +48,7 @@ public class ProductPipeline
 		// The record's fields are parsed once here. A missing column throws KeyNotFoundException,
 		// and a non-numeric one throws FormatException.
 		tmpl = GameData.getRecord("ProductPipeline", id);
-		this.productInterval = float.Parse(tmpl["ProductInterval"]);
+		this.productInterval = float.Parse(tmpl["ProductInterval"], CultureInfo.InvariantCulture);
 		maxSubLevel = int.Parse(tmpl["SubLevel"]);
 		// maxLevel counts every sub-level. For example, MaxLevel 20 with SubLevel 10 gives 200.
 		this.maxLevel = int.Parse(tmpl["MaxLevel"]) * maxSubLevel;
@@ -171,7 +172,7 @@ public class ProductPipeline
 	{
 		// The price grows with level. Base 100 and rate 1.1 at level 2 give 121. At level 0 this
 		// is the unlock price used by UnlockWithMoney.
-		this.strengthPrice = double.Parse(tmpl["StrengthenPrice" + advance]) * Mathf.Pow(float.Parse(tmpl["StrengthenRate" + advance]), this.level);
+		this.strengthPrice = double.Parse(tmpl["StrengthenPrice" + advance], CultureInfo.InvariantCulture) * Mathf.Pow(float.Parse(tmpl["StrengthenRate" + advance], CultureInfo.InvariantCulture), this.level);
 	}
 	// 更新数据_ 产品价格
 	void _setProductPrice()
@@ -181,7 +182,7 @@ public class ProductPipeline
 		// on advance, so level-ups do not rebuild it.
 		for (int i = 1; i <= int.Parse(this.tmpl["MaxLevel"]); i++)
 		{
-			_productPrice.Add(i, double.Parse(this.tmpl["ProductPrice" + advance]) * Mathf.Pow(float.Parse(this.tmpl["ProductPriceRate"]), i - 1));
+			_productPrice.Add(i, double.Parse(this.tmpl["ProductPrice" + advance], CultureInfo.InvariantCulture) * Mathf.Pow(float.Parse(this.tmpl["ProductPriceRate"], CultureInfo.InvariantCulture), i - 1));
 		}
 	}
 

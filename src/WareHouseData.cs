@@ -2,6 +2,7 @@ using DG.Tweening;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using System.Globalization;
 
 public struct WareHouseConfig
 {
@@ -46,7 +47,7 @@ public class WareHouseData
 
 		Dictionary<string, string> tmpl = GameData.getRecord("TransferPipeline", "1");
 		// The main timer always uses level 1's period. Faster levels only raise normalTimeScale.
-		BaseInterval = 1 / float.Parse(tmpl["Interval"]);
+		BaseInterval = 1 / float.Parse(tmpl["Interval"], CultureInfo.InvariantCulture);
 		// Levels are looked up by id string, so records are expected to have ids 1 to count.
 		MaxLevel = GameData.getRecords("TransferPipeline").Count;
 		RobotTimeScale = RobotTimeScaleType.None;
@@ -80,12 +81,12 @@ public class WareHouseData
 	{
 		// 配置表
 		Dictionary<string, string> tmpl = GameData.getRecord("TransferPipeline", level.ToString());
-		float interval = 1 / float.Parse(tmpl["Interval"]);
+		float interval = 1 / float.Parse(tmpl["Interval"], CultureInfo.InvariantCulture);
 		// This is the level's speed relative to level 1. Intervals of 0.5 at level 1 and 1 at this
 		// level give a scale of 2.
 		this.normalTimeScale = this.BaseInterval / interval;
 		this.Capacity = int.Parse(tmpl["Capacity"]);
-		this.UpgradePrice = double.Parse(tmpl["Money"]);
+		this.UpgradePrice = double.Parse(tmpl["Money"], CultureInfo.InvariantCulture);
 
 		// 转移产品堆权重列表
 		goodsWeightList.Clear();
@@ -97,7 +98,7 @@ public class WareHouseData
 			{
 				continue;
 			}
-			KeyValuePair<string, float> goodsWeight = new KeyValuePair<string, float>(i.ToString(), float.Parse(rateFloat));
+			KeyValuePair<string, float> goodsWeight = new KeyValuePair<string, float>(i.ToString(), float.Parse(rateFloat, CultureInfo.InvariantCulture));
 			goodsWeightList.Add(goodsWeight);
 		}
 

@@ -1,6 +1,7 @@
 using DG.Tweening;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Worker tied to one stage. Once hired (level &gt; 0) it earns money on a repeating DOTween timer.
@@ -41,14 +42,14 @@ public class WorkerData : ManagerData
         SmallHeadRes = tmpl["SmallHeadRes"];
 
         stage = tmpl["ProductPipeline"];
-        moneyRate = float.Parse(tmpl["MoneyRate"]);
+        moneyRate = float.Parse(tmpl["MoneyRate"], CultureInfo.InvariantCulture);
         // Template columns run 1..MaxLevel, so UpgradeMoney1 lands at index 0 and is the cost of
         // the first hire.
         for (int i = 1; i <= int.Parse(tmpl["MaxLevel"]); i++)
         {
             string number = i.ToString();
-            upgradeMoneyList.Add(double.Parse(tmpl["UpgradeMoney" + number]));
-            accelerationList.Add(float.Parse(tmpl["Acceleration" + number]));
+            upgradeMoneyList.Add(double.Parse(tmpl["UpgradeMoney" + number], CultureInfo.InvariantCulture));
+            accelerationList.Add(float.Parse(tmpl["Acceleration" + number], CultureInfo.InvariantCulture));
         }
 
         moneySeq = InitMoneySequence();
@@ -96,7 +97,7 @@ public class WorkerData : ManagerData
     Sequence InitMoneySequence()
     {
         Sequence sequence = DOTween.Sequence();
-        sequence.AppendInterval(float.Parse(tmpl["Interval"]));
+        sequence.AppendInterval(float.Parse(tmpl["Interval"], CultureInfo.InvariantCulture));
         sequence.AppendCallback(() => {
             isMoneyReady = true;
             ManagerManager.Instance().ManagerMoneyReady(this);

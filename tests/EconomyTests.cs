@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -164,6 +166,21 @@ public class EconomyTests
 
     [Fact]
     public void AdvancingOnTheWheelWithMoneyAndVideoFillsTheProgressAndTheStageTakesItsNextMaterial()
+    {
+        // On a device with a decimal comma, which must read the game data's rates the same.
+        CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+        Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            AdvanceAndTakeTheNextMaterial();
+        }
+        finally
+        {
+            Thread.CurrentThread.CurrentCulture = culture;
+        }
+    }
+
+    private static void AdvanceAndTakeTheNextMaterial()
     {
         using (GameHarness game = new GameHarness(GameHarness.Progress(9, 1000000, 25)))
         {
