@@ -28,6 +28,20 @@ public class ManagerTests
         return list.ContainsKey(type) && list[type].ContainsKey(managerId);
     }
 
+    /// <summary>Buys a store product, the purchase approved as only a test may.</summary>
+    private static void BuyApproved(string productId)
+    {
+        UnityPurchasing.ApprovePurchasesInTests = true;
+        try
+        {
+            Purchaser.instance.BuyProductID(productId);
+        }
+        finally
+        {
+            UnityPurchasing.ApprovePurchasesInTests = false;
+        }
+    }
+
     private static bool Active(string path)
     {
         GameObject go = Commands.Resolve(path);
@@ -157,15 +171,7 @@ public class ManagerTests
         using (GameHarness game = new GameHarness(Progress(5, 1000, 0, 10, 5)))
         {
             game.Main();
-            UnityPurchasing.ApprovePurchasesInTests = true;
-            try
-            {
-                Purchaser.instance.BuyProductID("director_turbo");
-            }
-            finally
-            {
-                UnityPurchasing.ApprovePurchasesInTests = false;
-            }
+            BuyApproved("director_turbo");
             Assert.True(ManagerManager.Instance().HasDirector("107"));
             Assert.True(OnStage("1", ManagerType.Director, "107"));
             Assert.Equal(3f, Stage("2").GetTimeScale());
@@ -286,15 +292,7 @@ public class ManagerTests
         }))
         {
             game.Main();
-            UnityPurchasing.ApprovePurchasesInTests = true;
-            try
-            {
-                Purchaser.instance.BuyProductID("vip_weekly");
-            }
-            finally
-            {
-                UnityPurchasing.ApprovePurchasesInTests = false;
-            }
+            BuyApproved("vip_weekly");
             game.Wait(1);
             Assert.Contains(new[] { "1", "2", "3" }, id => OnStage(id, ManagerType.Director, "9998"));
 
@@ -311,15 +309,7 @@ public class ManagerTests
         using (GameHarness game = new GameHarness())
         {
             game.Main();
-            UnityPurchasing.ApprovePurchasesInTests = true;
-            try
-            {
-                Purchaser.instance.BuyProductID("vip_weekly");
-            }
-            finally
-            {
-                UnityPurchasing.ApprovePurchasesInTests = false;
-            }
+            BuyApproved("vip_weekly");
             // No stage is open when 9998 is ready at 60 s.
             game.Wait(61);
             Assert.Empty(Engine.Exceptions);
