@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
-using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -168,16 +166,7 @@ public class EconomyTests
     public void AdvancingOnTheWheelWithMoneyAndVideoFillsTheProgressAndTheStageTakesItsNextMaterial()
     {
         // On a device with a decimal comma, which must read the game data's rates the same.
-        CultureInfo culture = Thread.CurrentThread.CurrentCulture;
-        Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
-        try
-        {
-            AdvanceAndTakeTheNextMaterial();
-        }
-        finally
-        {
-            Thread.CurrentThread.CurrentCulture = culture;
-        }
+        GameHarness.OnADecimalCommaDevice(AdvanceAndTakeTheNextMaterial);
     }
 
     private static void AdvanceAndTakeTheNextMaterial()

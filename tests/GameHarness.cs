@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -103,6 +105,21 @@ public sealed class GameHarness : IDisposable
         NewSaveData data = new NewSaveData();
         edit(data);
         File.WriteAllText(Path.Combine(dataPath, "GameSave", "newsave.json"), Newtonsoft.Json.JsonConvert.SerializeObject(data));
+    }
+
+    /// <summary>Runs the action as on a device whose decimal separator is a comma (de-DE).</summary>
+    public static void OnADecimalCommaDevice(Action action)
+    {
+        CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+        Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Thread.CurrentThread.CurrentCulture = culture;
+        }
     }
 
     public void Wait(float seconds)

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
@@ -120,17 +119,7 @@ public class PrestigeMapTurnTests
         using (GameHarness game = new GameHarness(s => { Progressed(s); s.StatisticsByCity["1"]["totalMoney"] = 1e6; }))
         {
             game.Main();
-            // On a device with a decimal comma.
-            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
-            try
-            {
-                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
-                game.Run("click PrestigeToggle", "wait 2");
-            }
-            finally
-            {
-                Thread.CurrentThread.CurrentCulture = culture;
-            }
+            GameHarness.OnADecimalCommaDevice(() => game.Run("click PrestigeToggle", "wait 2"));
             PrestigePanel panel = game.Panel<PrestigePanel>("PrestigePanel");
             Assert.Equal("169", Text(panel, "All/Back/Prestige/ResetMedalText"));
             // 300 medals need 2e7 earned.

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Assets.SimpleAndroidNotifications;
 using Newtonsoft.Json;
 using UnityEngine;
@@ -93,16 +91,7 @@ public class SaveTests
         using (GameHarness game = new GameHarness(path => File.WriteAllText(Path.Combine(path, "GameSave", "save.json"), JsonConvert.SerializeObject(old))))
         {
             // The conversion runs on a device whose decimal separator is a comma.
-            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
-            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
-            try
-            {
-                GameSave.Instance();
-            }
-            finally
-            {
-                Thread.CurrentThread.CurrentCulture = culture;
-            }
+            GameHarness.OnADecimalCommaDevice(() => GameSave.Instance());
             game.Main();
             Assert.False(File.Exists(Path.Combine(game.DataPath, "GameSave", "save.json")));
             // Bought medals merge into the medals; one city per ten products, each with the old
