@@ -127,7 +127,7 @@ public static class AdsLogic
         {
             //打开插屏广告进度
             SetdialogueText();
-            UIManager.Instance().Open("GuidePanel", 9, null, callback);
+            UIManager.Instance().Open("GuidePanel", GuideIndex.Interstitial, null, callback);
         }
         else
         {
