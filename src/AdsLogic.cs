@@ -37,14 +37,14 @@ public static class AdsLogic
     /// <summary>
     /// 更新的广告播放状态
     /// </summary>
-    /// <param name="_dateTime"></param>
-    public static void UpdateIntervalState(float _dateTime)
+    /// <param name="_deltaTime"></param>
+    public static void UpdateIntervalState(float _deltaTime)
     {
         if (s_isShowAds)
         {
             return;
         }
-        s_AdsInterval -= _dateTime;
+        s_AdsInterval -= _deltaTime;
         if (s_AdsInterval <= 0f)
         {
             s_isShowAds = true;
@@ -84,15 +84,15 @@ public static class AdsLogic
                 isShow = true;
                 break;
             case "Investor"://投资家
-                AwardPanelType t = (AwardPanelType)condition;
-                if (t == AwardPanelType.Investor)
+                AwardPanelType panelType = (AwardPanelType)condition;
+                if (panelType == AwardPanelType.Investor)
                 {
                     isShow = true;
                 }
                 break;
             case "Stage"://神话之手
-                int medelUsed = int.Parse(condition.ToString());
-                if (Player.Instance().Medal > 0 && medelUsed == 1)
+                int stageId = int.Parse(condition.ToString());
+                if (Player.Instance().Medal > 0 && stageId == 1)
                 {
                     isShow = true;
                 }
