@@ -148,7 +148,7 @@ public class ShopManager
     {
         try
         {
-            double money = Convert.ToDouble(_data.Vaule) * (double)CityManager.Instance().GetActiveCity().GetMoneyPerSec();
+            double money = Convert.ToDouble(_data.Vaule) * CityManager.Instance().GetActiveCity().GetMoneyPerSec();
             CityManager.Instance().GetActiveCity().AddMoney((money == 0 ? Convert.ToDouble(_data.Vaule) : money));
             Player.Instance().SetShopList(_data.Id, ProductsType.Money.ToString());
             Sprite icon = ResManager.LoadShopSprite(_data.Icon);
