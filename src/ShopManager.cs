@@ -316,7 +316,7 @@ public class ShopManager
         return m_BoosterDic;
     }
 
-    public List<ProductData> GetCrystakDic()
+    public List<ProductData> GetCrystalDic()
     {
         return m_CrystalDic;
     }

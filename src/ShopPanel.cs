@@ -38,7 +38,7 @@ public class ShopPanel : BaseUI
         base.OnInit();
         // One card per product, in table order; the lists are parallel to the ShopManager lists.
         CreateItems(ShopManager.Instance().GetBoosterDic(), boosterContent, m_BoosterViews);
-        CreateItems(ShopManager.Instance().GetCrystakDic(), crystalContent, m_CrystalViews);
+        CreateItems(ShopManager.Instance().GetCrystalDic(), crystalContent, m_CrystalViews);
     }
 
     protected override void OnShow(params object[] param)
@@ -155,7 +155,7 @@ public class ShopPanel : BaseUI
     // The free diamond card is masked while no rewarded video is ready.
     private void SetFreeMaskActive(bool isActive)
     {
-        List<ProductData> list = ShopManager.Instance().GetCrystakDic();
+        List<ProductData> list = ShopManager.Instance().GetCrystalDic();
         for (int i = 0; i < m_CrystalViews.Count; i++)
         {
             m_CrystalViews[i].SetMaskActive(isActive && list[i].IapType == IAPType.Free);
