@@ -64,11 +64,11 @@ public static class StringUtil {
 	}
 	
 	/// <summary>
-	/// Returns 10^lenth, e.g. 3 gives 1000.
+	/// Returns 10^exponent, e.g. 3 gives 1000.
 	/// </summary>
-	public static double MoneyFormat(int lenth){
+	public static double PowerOfTen(int exponent){
 		string value = "1";
-		for(int i = 0; i < lenth;i ++){
+		for(int i = 0; i < exponent;i ++){
 			value += 0;
 		}
 		return double.Parse(value);
