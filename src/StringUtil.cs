@@ -39,28 +39,28 @@ public static class StringUtil {
 	// 返回格式化的金钱表示
 	public static string MoneyFormat(double money, bool hasDecimal = true){
 		// Only the integer digits are used. The suffix index is (digits − 1) / 3.
-		string[] valur = money.ToString("F", CultureInfo.InvariantCulture).Split(new char[]{'.'});
-		int fLength = valur[0].Length;
+		string[] parts = money.ToString("F", CultureInfo.InvariantCulture).Split(new char[]{'.'});
+		int fLength = parts[0].Length;
 		// Values under 1000 are rounded and shown without a suffix.
 		if(fLength <= 3)
 		{
 			return Mathf.RoundToInt((float)money).ToString();
 		}
-		string str = MoneySuffix[Mathf.FloorToInt((fLength -1)/ 3)];
+		string suffix = MoneySuffix[Mathf.FloorToInt((fLength -1)/ 3)];
 		// For 1234567: 7 digits give suffix "M", key "1", decimal "23", so the result is "1.23M".
 		// 1000 gives "1K" because a "00" decimal is dropped.
-		string key = valur[0].Substring(0, fLength - Mathf.FloorToInt((fLength -1)/ 3) * 3);
+		string key = parts[0].Substring(0, fLength - Mathf.FloorToInt((fLength -1)/ 3) * 3);
 		// Without decimals, three leading digits stand alone, e.g. 123456 gives "123K".
 		if(!hasDecimal && key.Length == 3){
-			return key + str;
+			return key + suffix;
 		}
-		string decimalValue = valur[0].Substring(fLength - Mathf.FloorToInt((fLength -1)/ 3) * 3, 2);
+		string decimalValue = parts[0].Substring(fLength - Mathf.FloorToInt((fLength -1)/ 3) * 3, 2);
 		if(decimalValue  == "00"){
 			decimalValue = string.Empty;
 		}else{
 			decimalValue = "." + decimalValue;
 		}
-		return key + decimalValue + str;
+		return key + decimalValue + suffix;
 	}
 	
 	/// <summary>
