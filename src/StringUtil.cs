@@ -32,8 +32,7 @@ public static class StringUtil {
 	/// Throws FormatException if money is not a number.
 	/// </summary>
 	public static string MoneyFormat(string money){
-		double k = double.Parse(money, CultureInfo.InvariantCulture);
-		return MoneyFormat(k);
+		return MoneyFormat(double.Parse(money, CultureInfo.InvariantCulture));
 	}
 	
 	// 返回格式化的金钱表示
