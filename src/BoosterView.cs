@@ -87,9 +87,9 @@ public class BoosterView : MonoBehaviour
                 // Value is a multiplier of the active city's income per second; e.g. 3600 with 2.5
                 // per second gives 9000. When income is 0 the raw value is shown instead.
                 // int.Parse throws on a non-integer value.
-                double num = int.Parse(m_Data.Vaule) * CityManager.Instance().GetActiveCity().GetMoneyPerSec();
+                double money = int.Parse(m_Data.Vaule) * CityManager.Instance().GetActiveCity().GetMoneyPerSec();
                 
-                itemValueText.text = StringUtil.MoneyFormat((num == 0) ? double.Parse(m_Data.Vaule, CultureInfo.InvariantCulture) : num,true);
+                itemValueText.text = StringUtil.MoneyFormat((money == 0) ? double.Parse(m_Data.Vaule, CultureInfo.InvariantCulture) : money,true);
                 break;
             case ProductsType.WarehouseMoney:
                 // One-time purchases hide their card once bought; this is rechecked after each buy
