@@ -8,10 +8,10 @@ public static class TimeUtil {
 	public static string TimeFormat(float time){
 		// Parts are not padded: 3725 gives "1H2M5S", 3600 gives "1H0M0S", and 59 gives "59S".
 		int second = Mathf.FloorToInt(time % 60);
-		int minute = Mathf.FloorToInt(time / 60);
-		int hour = Mathf.FloorToInt(minute / 60);
-		int min = Mathf.FloorToInt(minute % 60);
-		if(minute != 0){
+		int totalMinutes = Mathf.FloorToInt(time / 60);
+		int hour = Mathf.FloorToInt(totalMinutes / 60);
+		int min = Mathf.FloorToInt(totalMinutes % 60);
+		if(totalMinutes != 0){
 			if(hour != 0)
 				return hour + "H" + min + "M" + second + "S";
 			else
