@@ -164,7 +164,7 @@ public class AwardPanel : BaseUI
     private void AwardCallback(object[] objs)
     {
         // Claiming any award marks guide step 4 as done.
-        GuideLogic.SaveGuideData(4);
+        GuideLogic.SaveGuideData(GuideIndex.LevelupDepartment);
 
         AwardType type = (AwardType)objs[0];
 

@@ -160,7 +160,7 @@ public class GuidePanel : BaseUI
                 CityManager.Instance().GetActiveCity().AddMoney(BattleConfig.GuideMoney);
                 GuideLogic.SaveGuideData(_index);
                 // Step 2 is assumed to follow the start guide directly.
-                _index = 2;
+                _index = GuideIndex.LevelupFactory1;
                 _Start(_index);
                 break;
             case GuideIndex.LevelupFactory1:

@@ -32,6 +32,6 @@ public class PopupPanel : BaseUI
         effectPool.Despawn(t);
         UIManager.Instance().Close(gameObject.name);
         // Guide step 3 is requested every time a popup is dismissed.
-        GuideLogic.ShowGuidePanel(3);
+        GuideLogic.ShowGuidePanel(GuideIndex.WorkerDepartment);
     }
 }

@@ -461,7 +461,7 @@ public class PrestigePanel : BaseUI
                 int setMedalCount = Mathf.FloorToInt(m_ResetMedal * addRate);
                 Player.Instance().SetMedal(setMedalCount);
                 UnlockNewScene();
-                UIManager.Instance().Open("GuidePanel", 8);
+                UIManager.Instance().Open("GuidePanel", GuideIndex.ResetAnimation);
                 FacebookAppEvent.Prestige(m_AllMedal);
                 
                 UIManager.Instance().GetPanel("UIMain").GetComponent<UIMain>().SetMapToggleState();
@@ -477,7 +477,7 @@ public class PrestigePanel : BaseUI
             int setMedalCount = Mathf.FloorToInt(m_ResetMedal * addRate);
             Player.Instance().SetMedal(setMedalCount);
             UnlockNewScene();
-            UIManager.Instance().Open("GuidePanel", 8, "ResetAll");
+            UIManager.Instance().Open("GuidePanel", GuideIndex.ResetAnimation, "ResetAll");
             FacebookAppEvent.Prestige(m_AllMedal);
         }
     }
