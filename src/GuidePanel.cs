@@ -314,7 +314,7 @@ public class GuidePanel : BaseUI
 
     }
 
-    private void WatchInterinstitialEndAnimation()
+    private void WatchInterstitialEndAnimation()
     {
         AdsLogic.SetShowAdsState();
         dialogueText.text = AdsLogic.s_dialogueEnd;
@@ -333,7 +333,7 @@ public class GuidePanel : BaseUI
     {
         m_WatchAdsBtn.interactable = false;
         m_WatchAdsBtn.onClick.RemoveAllListeners();
-        GoogleMobileAdsHelper.instance.ShowInterstitial(WatchInterinstitialEndAnimation);
+        GoogleMobileAdsHelper.instance.ShowInterstitial(WatchInterstitialEndAnimation);
     }
 
     private void WatchAdsReward()

@@ -55,7 +55,7 @@ public class InfoPanel : BaseUI
     protected override void OnShow(params object[] param)
     {
         base.OnShow(param);
-        ReigsterEvent();
+        RegisterEvent();
 
         // UpdateUI runs after registering, so a money event fired in between still lands on a
         // panel that is about to be filled anyway.
@@ -99,7 +99,7 @@ public class InfoPanel : BaseUI
     /// All three money handlers hang off the same money event, so one change in cash rewrites every
     /// income line.
     /// </summary>
-    private void ReigsterEvent()
+    private void RegisterEvent()
     {
         CityManager.Instance().AddMoneyEvent(OnUpdateAvailableCash);
         CityManager.Instance().AddMoneyEvent(OnUpdateAllAccumulatedIncome);

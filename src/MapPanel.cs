@@ -92,7 +92,7 @@ public class MapPanel : BaseUI
         m_CurrentCity = int.Parse(CityManager.Instance().SelectedCity);
         m_MedalText.text = Player.Instance().Medal.ToString();
         m_DiamondText.text = Player.Instance().Diamond.ToString();
-        isScrollClamp = IsScorllClamp();
+        isScrollClamp = IsScrollClamp();
         CloudMoving();
         ViewMoving();
         UpdateUI();
@@ -100,7 +100,7 @@ public class MapPanel : BaseUI
 
     private void Init()
     {
-        m_MapView.onValueChanged.AddListener(OnScorll);
+        m_MapView.onValueChanged.AddListener(OnScroll);
         m_CloseBtn.onClick.AddListener(OnClose);
         for (int i = 0; i < m_CityTableData.Count; i++)
         {
@@ -155,7 +155,7 @@ public class MapPanel : BaseUI
         }
     }
 
-    private bool IsScorllClamp()
+    private bool IsScrollClamp()
     {
         // Clamping applies only while a clamp position exists for the unlocked count minus two.
         // With 3 cities, index 1 is used.
@@ -204,7 +204,7 @@ public class MapPanel : BaseUI
         }
     }
 
-    private void OnScorll(Vector2 content)
+    private void OnScroll(Vector2 content)
     {
         if (isScrollClamp)
         {

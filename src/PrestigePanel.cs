@@ -51,7 +51,7 @@ public class PrestigePanel : BaseUI
     private int m_UnlockSceneNumber;
     private float m_CurrentUnlockProgress;
     private int m_UnlockSceneIndex;
-    private float offest = -6;
+    private float offset = -6;
 
     [Header("Sell")]
     [SerializeField] private Text m_OldRateText;
@@ -230,7 +230,7 @@ public class PrestigePanel : BaseUI
             RectTransform medalTF       = unlockText.transform.GetChild(0).GetComponent<RectTransform>();
             // Shifts the medal icon left by 6 units per character so it stays beside prices of
             // varying length.
-            medalTF.anchoredPosition    = new Vector2(-30+ offest * unlockText.text.Length,0);
+            medalTF.anchoredPosition    = new Vector2(-30+ offset * unlockText.text.Length,0);
 
             if (i > m_UnlockSceneNumber)
             {

@@ -95,7 +95,7 @@ public class TurnPanel : BaseUI {
         // Ad listeners are added on show and removed on hide, so a hidden panel does not toggle
         // its ad mask.
         GoogleMobileAdsHelper.instance.AddRewardVideoLoadedEvent(OnVideoLoadEvent);
-        GoogleMobileAdsHelper.instance.AddRewardVideoClosedEvent(OnVidoCloseEvent);
+        GoogleMobileAdsHelper.instance.AddRewardVideoClosedEvent(OnVideoCloseEvent);
         InitUI();
     }
 
@@ -103,7 +103,7 @@ public class TurnPanel : BaseUI {
     {
         base.OnHide();
         GoogleMobileAdsHelper.instance.RemoveRewardVideoLoadedEvent(OnVideoLoadEvent);
-        GoogleMobileAdsHelper.instance.RemoveRewardVideoClosedEvent(OnVidoCloseEvent);
+        GoogleMobileAdsHelper.instance.RemoveRewardVideoClosedEvent(OnVideoCloseEvent);
     }
 
     /// <summary>
@@ -141,7 +141,7 @@ public class TurnPanel : BaseUI {
     /// Picks a slot, spins the wheel onto it and hands the prize to the box reveal once the spin
     /// stops.
     /// </summary>
-    private void Sqin()
+    private void Spin()
     {
         int randomIndex = m_TurntableData.GetRandomItemIndex();
         TurnTableData.Data data = m_TurntableData.GetTurntableItem(randomIndex);
@@ -252,13 +252,13 @@ public class TurnPanel : BaseUI {
             m_AwardText.text = (_data.Quantity * 2).ToString();
             Player.Instance().AddDiamond(_data.Quantity * 2);
             // Stored for PlayEffect, which sends this count to the diamond fly effect.
-            SetDiamondVaule(_data.Quantity * 2);
+            SetDiamondValue(_data.Quantity * 2);
         }
         else
         {
             m_AwardText.text = (_data.Quantity).ToString();
             Player.Instance().AddDiamond(_data.Quantity);
-            SetDiamondVaule(_data.Quantity);
+            SetDiamondValue(_data.Quantity);
         }
 
     }
@@ -302,7 +302,7 @@ public class TurnPanel : BaseUI {
         DisableMask();
     }
 
-    private void OnVidoCloseEvent(object sender, EventArgs args)
+    private void OnVideoCloseEvent(object sender, EventArgs args)
     {
         EnableMask();
     }
@@ -421,7 +421,7 @@ public class TurnPanel : BaseUI {
     {
         if (Player.Instance().ConsumeDiamond(DiamondConfig.turntableDiamond))
         {
-            Sqin();
+            Spin();
         }
         else
         {
@@ -431,7 +431,7 @@ public class TurnPanel : BaseUI {
 
     private void OnFreeSpin()
     {
-        Sqin();
+        Spin();
         // The cooldown is set after the spin starts, measured from now.
         GameSave.Instance().saveData.NextFreeTurntableTime = DateTime.Now.AddMinutes(15);
     }
@@ -446,7 +446,7 @@ public class TurnPanel : BaseUI {
                 // The spin and the deduction of an ad spin happen only in the reward callback.
                 GoogleMobileAdsHelper.instance.ShowRewardBasedVideo(delegate ()
                 {
-                    Sqin();
+                    Spin();
                     Player.Instance().ConsumeTurnTableTimesByAds();
                 }, null);
             }
@@ -621,7 +621,7 @@ public class TurnPanel : BaseUI {
         m_TurntableType = _type;
     }
 
-    private void SetDiamondVaule(int _value)
+    private void SetDiamondValue(int _value)
     {
         m_DiamondValue = _value;
     }

@@ -47,7 +47,7 @@ public class WarningPanel : BaseUI
                 CrystalDisplay();
                 break;
             case "ADS":
-                AdsDisPlay();
+                AdsDisplay();
                 break;
             case "LinkedNetworkSuccessful":
                 LinkedNetworkSuccessfulDisplay();
@@ -87,7 +87,7 @@ public class WarningPanel : BaseUI
         // With the shop button hidden, the cancel button is moved to the alternate position.
         cancelBtn.transform.localPosition = VectorConfig.warningPanel_CancelBtn_MovePosition;
     }
-    private void AdsDisPlay()
+    private void AdsDisplay()
     {
         warningText.text = LocalizationManager.Instance().GetText("34");
         EnableCancelBtn();
