@@ -111,12 +111,12 @@ public class AdvancePanel : BaseUI
         if (!isRotating)
         {
             isRotating = true;
-            int tmp = AdvanceLogic.Advance(ppData.tmpl["Advance"]);
+            int slot = AdvanceLogic.Advance(ppData.tmpl["Advance"]);
             // If Advance returns 0 or less, no spin starts, so isRotating is cleared at once.
-            isRotating = tmp > 0;
-            if (tmp > 0)
+            isRotating = slot > 0;
+            if (slot > 0)
             {
-                StartRotate(tmp);
+                StartRotate(slot);
             }
         }
     }
@@ -132,10 +132,10 @@ public class AdvancePanel : BaseUI
         if (!isRotating)
         {
             isRotating = true;
-            int tmp = AdvanceLogic.AdvanceWithVideo();
-            if (tmp > 0)
+            int slot = AdvanceLogic.AdvanceWithVideo();
+            if (slot > 0)
             {
-                StartRotate(tmp);
+                StartRotate(slot);
             }
         }
     }

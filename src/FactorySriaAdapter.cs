@@ -82,7 +82,7 @@ public class FactorySriaAdapter : SRIA<FactoryParams, FactoryViewsHolder>
         }
     }
 
-    void OnScroll(float i)
+    void OnScroll(float normalizedPosition)
     {
         // When all content fits, both buttons hide whatever the scroll value.
         if (GetContentSize() < _Params.viewport.GetComponent<RectTransform>().rect.height)
@@ -94,7 +94,7 @@ public class FactorySriaAdapter : SRIA<FactoryParams, FactoryViewsHolder>
         }
         // The value here is 1 at the top and 0 at the bottom: the top button shows below 1 and the
         // bottom button above 0.001.
-        if (i < 1f)
+        if (normalizedPosition < 1f)
         {
             // The flags keep SetActive from running on every scroll event when nothing changes.
             if (!isTopShow)
@@ -108,7 +108,7 @@ public class FactorySriaAdapter : SRIA<FactoryParams, FactoryViewsHolder>
             topBtn.gameObject.SetActive(false);
             isTopShow = false;
         }
-        if (i > 0.001f)
+        if (normalizedPosition > 0.001f)
         {
             if (!isBottomShow)
             {

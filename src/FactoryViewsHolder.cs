@@ -1083,10 +1083,10 @@ public class FactoryViewsHolder : BaseItemViewsHolder
     /// </summary>
     private Tweener ManagerMove(Transform t)
     {
-        float dir = UnityEngine.Random.Range(-300, 300);
+        float targetX = UnityEngine.Random.Range(-300, 300);
         Vector3 pos = t.localPosition;
 
-        if (dir > t.localPosition.x)
+        if (targetX > t.localPosition.x)
         {
             t.Find("Person").localRotation = Quaternion.Euler(0, 180, 0);
         }
@@ -1095,7 +1095,7 @@ public class FactoryViewsHolder : BaseItemViewsHolder
             t.Find("Person").localRotation = Quaternion.Euler(0, 0, 0);
         }
 
-        return t.DOLocalMoveX(dir, 10 * Mathf.Abs(dir - t.localPosition.x) / 750).SetEase(Ease.Linear)
+        return t.DOLocalMoveX(targetX, 10 * Mathf.Abs(targetX - t.localPosition.x) / 750).SetEase(Ease.Linear)
                               .OnStart(() =>
                               {
                                   Tweener upDown = t.DOBlendableLocalMoveBy(new Vector3(0, 3), 0.3f).SetLoops(-1, LoopType.Yoyo);
@@ -1132,8 +1132,8 @@ public class FactoryViewsHolder : BaseItemViewsHolder
         {
             // Income per second of this factory: price times boxes per cycle, divided by cycle
             // length. For example, 100 * 3 / 6 = 50.
-            double time = data.GetProducePrice() * data.childLevel / data.GetProductInterval();
-            double mony = manager.GetMoney(time * data.GetMoneyPlus());
+            double incomePerSecond = data.GetProducePrice() * data.childLevel / data.GetProductInterval();
+            double money = manager.GetMoney(incomePerSecond * data.GetMoneyPlus());
             Transform tManager = managerTransformList[manager.type][manager.Id];
 
             tManager.Find("Bubble").gameObject.SetActive(false);
@@ -1143,7 +1143,7 @@ public class FactoryViewsHolder : BaseItemViewsHolder
             // the tap point.
             Vector3 endPos = UIManager.Instance().GetPanel("UIMain").GetComponent<UIMain>().moneyIcon.position;
             UIManager.Instance().Open("EffectPanel", "MoneyFly", tManager.position, endPos);
-            ShowFadeText(mony, pos);
+            ShowFadeText(money, pos);
         }
     }
 
@@ -1193,12 +1193,12 @@ public class FactoryViewsHolder : BaseItemViewsHolder
     {
         // The video counter is stored on the active city, not on the factory, and is saved after
         // every reward.
-        int tmp = CityManager.Instance().GetActiveCity().data.unlockVideo;
-        tmp++;
+        int videoCount = CityManager.Instance().GetActiveCity().data.unlockVideo;
+        videoCount++;
         // Reaching the target resets the counter to 0 and unlocks after a 0.1 s delay.
-        if (tmp >= data.unlockVideo)
+        if (videoCount >= data.unlockVideo)
         {
-            tmp = 0;
+            videoCount = 0;
             Sequence seq = DOTween.Sequence();
             seq.AppendInterval(0.1f);
             seq.AppendCallback(() =>
@@ -1208,10 +1208,10 @@ public class FactoryViewsHolder : BaseItemViewsHolder
         }
         else
         {
-            videoNumberText.text = (tmp.ToString() + " / " + data.unlockVideo);
+            videoNumberText.text = (videoCount.ToString() + " / " + data.unlockVideo);
         }
-        CityManager.Instance().GetActiveCity().data.unlockVideo = tmp;
-        GameSave.Instance().Save(GameSave.Instance().saveData.City, CityManager.Instance().GetActiveCity().id, "unlockVideo", tmp);
+        CityManager.Instance().GetActiveCity().data.unlockVideo = videoCount;
+        GameSave.Instance().Save(GameSave.Instance().saveData.City, CityManager.Instance().GetActiveCity().id, "unlockVideo", videoCount);
     }
 
     private void OnUpgrade()

@@ -219,9 +219,9 @@ public class TurnPanel : BaseUI {
                     m_AwardText.color = Color.white;
                     // The new director is recorded in the save list before the manager is added
                     // and started; Dictionary.Add throws if the id is already a key.
-                    var columns = GameSave.Instance().saveData.DirectorList;
-                    var row = new Dictionary<string, object>();
-                    columns.Add(directorItem.Id, row);
+                    var directorList = GameSave.Instance().saveData.DirectorList;
+                    var attr = new Dictionary<string, object>();
+                    directorList.Add(directorItem.Id, attr);
                     ManagerManager.Instance().AddManager(directorItem);
                     directorItem.Start();
                 }

@@ -713,13 +713,13 @@ public class UIMain : BaseUI
         }
         prestigeToggle.transform.Find("Bubble").gameObject.SetActive(false);
     }
-    bool isCloseMapMask=false;
+    bool isPrestigeMarkClosed=false;
     public void SetPrestigeMarkState()
     {
         if (!IsPrestigeToggleAvailable()) return;
         // Once the latch is set, this path hides the mark and does not show it again, even when
         // SetPrestigeMarkState is called directly from InitUI.
-        if (isCloseMapMask)
+        if (isPrestigeMarkClosed)
         {
             prestigeMark.SetActive(false);
             return;
@@ -732,10 +732,10 @@ public class UIMain : BaseUI
         {
             prestigeMark.SetActive(true);
             // After the mark is lit it is latched. The method unsubscribes from money changes and
-            // sets isCloseMapMask, so from then on every call goes down the early branch that
+            // sets isPrestigeMarkClosed, so from then on every call goes down the early branch that
             // hides the mark.
             CityManager.Instance().RemoveMoneyEvent(SetPrestigeMarkState);
-            isCloseMapMask = true;
+            isPrestigeMarkClosed = true;
         }
         else
         {
