@@ -11,7 +11,7 @@ public class DropMoney : MonoBehaviour, IPointerClickHandler
     private float _moneyRate;
     public void OnPointerClick(PointerEventData eventData)
     {
-        _callback((Vector3)eventData.position, _moneyRate);
+        _callback(eventData.position, _moneyRate);
         Destroy(gameObject);
     }
 

@@ -961,18 +961,16 @@ public class UIMain : BaseUI
         if (type == RobotTimeScaleType.None) return;
         int leftTime = (int)objs[1];
         float interval = 0;
-        int t = 0;
         transferCountDownUI.SetActive(true);
         transferSpeedUpText.text = RobotConfig.robotText[type];
         transferSpeedUpText.color = RobotConfig.robotColor[type];
         interval = RobotConfig.robotInterval[type];
-        t = leftTime;
         transferSpeedUpTimeText.text = StringUtil.CountdownFormatWithMS(leftTime);
 
         // Any running countdown and arrow animation are stopped first, so a new speed-up replaces
         // the old timer instead of running alongside it.
         if (robotCoroutine != null) StopCoroutine(robotCoroutine);
-        robotCoroutine = StartCoroutine(Countdown(t));
+        robotCoroutine = StartCoroutine(Countdown(leftTime));
 
         if (transferArrowCoroutine != null)
         {
