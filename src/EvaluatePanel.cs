@@ -7,7 +7,7 @@ public class EvaluatePanel : BaseUI
     public Button submitBtn;
     public Button cancelBtn;
 
-    private int index;
+    private int rating;
 
     protected override void OnInit()
     {
@@ -21,7 +21,7 @@ public class EvaluatePanel : BaseUI
     {
         base.OnShow(param);
 
-        index = 0;
+        rating = 0;
         for (int i = 0; i < stars.Length; i++)
         {
             stars[i].SetActive(false);
@@ -30,16 +30,16 @@ public class EvaluatePanel : BaseUI
     }
 
     /// <summary>
-    /// Lights the first index stars. index is the rating submitted and can be 0.
+    /// Lights the first rating stars. The rating is the one submitted and can be 0.
     /// </summary>
-    public void SetStars(int index)
+    public void SetStars(int rating)
     {
 
-        this.index = index;
+        this.rating = rating;
 
         for (int i = 0; i < stars.Length; i++)
         {
-            if (i < index)
+            if (i < rating)
             {
                 stars[i].SetActive(true);
             }
@@ -54,7 +54,7 @@ public class EvaluatePanel : BaseUI
     {
         // Four or more stars open the store page, falling back to the Play Store web page; three
         // or fewer try to open mail instead.
-        if (index > 3)
+        if (rating > 3)
         {
             try
             {

@@ -553,7 +553,7 @@ public class FactoryViewsHolder : BaseItemViewsHolder
     /// </summary>
     private Tweener InitOutputTweener(float interval)
     {
-        Tweener seq = progress.DOFillAmount(1, interval).SetEase(Ease.Linear)
+        Tweener tweener = progress.DOFillAmount(1, interval).SetEase(Ease.Linear)
                          .OnStart(() =>
                          {
                              progress.fillAmount = 0;
@@ -570,7 +570,7 @@ public class FactoryViewsHolder : BaseItemViewsHolder
                          }).SetLoops(-1);
 
 
-        return seq;
+        return tweener;
     }
 
     private void StartOutputPipeline()
