@@ -116,7 +116,7 @@ public class AwardPanel : BaseUI
         {
             DisableVideoBtn();
             // The third flag reports whether the network was up when no video was ready.
-            FacebookAppEvent.AwardPanelShow(panelType, false, NetUtil.IsNetworkAvailable() ? true : false);
+            FacebookAppEvent.AwardPanelShow(panelType, false, NetUtil.IsNetworkAvailable());
         }
 
         if (Player.Instance().Diamond >= AwardLogic.awardDic[panelType].diamond)
