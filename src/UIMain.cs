@@ -713,13 +713,13 @@ public class UIMain : BaseUI
         }
         prestigeToggle.transform.Find("Bubble").gameObject.SetActive(false);
     }
-    bool isCloseMapMask=false;
+    bool isPrestigeMarkClosed=false;
     public void SetPrestigeMarkState()
     {
         if (!IsPrestigeToggleAvailable()) return;
         // Once the latch is set, this path hides the mark and does not show it again, even when
         // SetPrestigeMarkState is called directly from InitUI.
-        if (isCloseMapMask)
+        if (isPrestigeMarkClosed)
         {
             prestigeMark.SetActive(false);
             return;
@@ -732,10 +732,10 @@ public class UIMain : BaseUI
         {
             prestigeMark.SetActive(true);
             // After the mark is lit it is latched. The method unsubscribes from money changes and
-            // sets isCloseMapMask, so from then on every call goes down the early branch that
+            // sets isPrestigeMarkClosed, so from then on every call goes down the early branch that
             // hides the mark.
             CityManager.Instance().RemoveMoneyEvent(SetPrestigeMarkState);
-            isCloseMapMask = true;
+            isPrestigeMarkClosed = true;
         }
         else
         {
@@ -961,18 +961,16 @@ public class UIMain : BaseUI
         if (type == RobotTimeScaleType.None) return;
         int leftTime = (int)objs[1];
         float interval = 0;
-        int t = 0;
         transferCountDownUI.SetActive(true);
         transferSpeedUpText.text = RobotConfig.robotText[type];
         transferSpeedUpText.color = RobotConfig.robotColor[type];
         interval = RobotConfig.robotInterval[type];
-        t = leftTime;
         transferSpeedUpTimeText.text = StringUtil.CountdownFormatWithMS(leftTime);
 
         // Any running countdown and arrow animation are stopped first, so a new speed-up replaces
         // the old timer instead of running alongside it.
         if (robotCoroutine != null) StopCoroutine(robotCoroutine);
-        robotCoroutine = StartCoroutine(Countdown(t));
+        robotCoroutine = StartCoroutine(Countdown(leftTime));
 
         if (transferArrowCoroutine != null)
         {
