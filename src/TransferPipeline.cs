@@ -49,7 +49,7 @@ public class TransferPipeline
 
     void _setData(int level)
     {
-        Dictionary<string, string> record = (Dictionary<string, string>)GameData.getRecord("TransferPipeline", level.ToString());
+        Dictionary<string, string> record = GameData.getRecord("TransferPipeline", level.ToString());
         _interval = 1.0f / float.Parse(record["Interval"]);
         _capacity = int.Parse(record["Capacity"]);
         _priceRate = float.Parse(record["PriceRate"]);

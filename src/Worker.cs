@@ -17,7 +17,7 @@ public class Worker
 
     public Worker(string id)
     {
-        Dictionary<string, string> record = (Dictionary<string, string>)GameData.getRecord("Worker", id);
+        Dictionary<string, string> record = GameData.getRecord("Worker", id);
         _res = record["Res"];
         _hasGoods = !GameData.isNull(record["Action2"]);
         _speed = float.Parse(record["Speed"], CultureInfo.InvariantCulture);
