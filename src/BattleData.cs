@@ -68,7 +68,7 @@ public class BattleData
         {
             GameSave.Instance().saveData.FirstLogin = DateTime.Now;
         }
-        GuideLogic.ShowGuidePanel(1);
+        GuideLogic.ShowGuidePanel(GuideIndex.StartGuide);
     }
 
     //投行秘书Id

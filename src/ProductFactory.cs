@@ -502,7 +502,7 @@ public class ProductFactory : MonoBehaviour
     {
         GuideLogic.HideGuidePanel();
 
-        GuideLogic.SaveGuideData(3);
+        GuideLogic.SaveGuideData(GuideStepDefine.factory_upgrade_one);
 
         BattleData.instance.UpdateProductPipeline(_index, UpdateFactory);
 
@@ -513,7 +513,7 @@ public class ProductFactory : MonoBehaviour
     {
         GuideLogic.HideGuidePanel();
 
-        GuideLogic.SaveGuideData(2);
+        GuideLogic.SaveGuideData(GuideStepDefine.factory_unlock_finish);
 
         if (BattleData.instance.UnlockProductPipeline(_index, UnlockFactory))
         {

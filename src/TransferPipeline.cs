@@ -180,7 +180,7 @@ public class TransferPipeline
         {
             //提示传送带已满
             Debug.Log("transfer pipeline is full!!!");
-            GuideLogic.ShowGuidePanel(5);
+            GuideLogic.ShowGuidePanel(GuideIndex.Transfer);
             return true;
         }
         return false;
