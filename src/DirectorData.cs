@@ -206,18 +206,18 @@ public class DirectorData : ManagerData
     /// This pays only when the timer has flagged it ready, and otherwise returns 0. For example,
     /// moneyTime 60 at 10/s pays 600, and then the timer starts again.
     /// </summary>
-    public override double GetMoney(double m)
+    public override double GetMoney(double moneyPerSec)
     {
-        double it = 0;
+        double money = 0;
         if(isMoneyReady)
         {
             isMoneyReady = false;
-            it = moneyTime * CityManager.Instance().GetActiveCity().GetMoneyPerSec();
+            money = moneyTime * CityManager.Instance().GetActiveCity().GetMoneyPerSec();
             
-            CityManager.Instance().GetActiveCity().AddMoney(it);
+            CityManager.Instance().GetActiveCity().AddMoney(money);
             moneySeq.Restart();
         }
-        return it;
+        return money;
     }
 
     public override float GetAcceleration()
@@ -237,20 +237,20 @@ public class DirectorData : ManagerData
     /// </summary>
     int RandomStageIndex()
     {
-        int i = -1;
+        int index = -1;
         int stageCount = CityManager.Instance().GetActiveCity().GetActiveStageCount();
         if(stageCount >= 1)
         {
             if (stageType == DirectorStageType.All)
             {
-                i = UnityEngine.Random.Range(0, stageCount);
+                index = UnityEngine.Random.Range(0, stageCount);
             }
             else if (stageType == DirectorStageType.Last)
             {
-                i = UnityEngine.Random.Range(stageCount<2?0:stageCount-2, stageCount);
+                index = UnityEngine.Random.Range(stageCount<2?0:stageCount-2, stageCount);
             }
         }
-        return i;
+        return index;
     }
 
     public override void Clear()

@@ -27,7 +27,7 @@ public abstract class ManagerData
         
     }
 
-    public virtual double GetMoney(double m)
+    public virtual double GetMoney(double moneyPerSec)
     {
         return 0;
     }

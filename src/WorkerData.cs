@@ -107,14 +107,14 @@ public class WorkerData : ManagerData
         return sequence;
     }
 
-    public override double GetMoney(double m)
+    public override double GetMoney(double moneyPerSec)
     {
         double coins = 0;
         // Pays once per interval. Calls made before the timer fires return 0 and add nothing.
         if (isMoneyReady)
         {
             isMoneyReady = false;
-            coins = m * moneyRate;
+            coins = moneyPerSec * moneyRate;
             CityManager.Instance().GetActiveCity().AddMoney(coins);
             moneySeq.Restart();
         }
