@@ -131,14 +131,12 @@ public class BattleData
 
     public bool IsIncreasedRevenueEfficiency()
     {
-        var time1 = GameSave.Instance().saveData.EarningEfficiencyTime;
+        var endTime = GameSave.Instance().saveData.EarningEfficiencyTime;
         // MinValue means no boost was ever bought.
-        if (time1 == DateTime.MinValue)
+        if (endTime == DateTime.MinValue)
         {
             return false;
         }
-        var time2 = DateTime.Now;
-        var res = time2.CompareTo(time1);
-        return res < 0;
+        return DateTime.Now.CompareTo(endTime) < 0;
     }
 }

@@ -63,11 +63,10 @@ public class Robot : MonoBehaviour, IPointerClickHandler
         {
             // Five evenly spaced X points from -300 to 300; direction -1 mirrors them so the robot
             // flies back along the row.
-            int ran_x = (-300 + i * 150) * direction;
+            int x = (-300 + i * 150) * direction;
             // Arguments are reversed; the integer overload still returns values from 51 to 85.
-            int ran_y = Random.Range(85, 50);
-            Vector3 path_i = new Vector3(ran_x, ran_y);
-            path[i] = path_i;
+            int y = Random.Range(85, 50);
+            path[i] = new Vector3(x, y);
         }
         // direction 1 gives 0 degrees and -1 gives 180, flipping the sprites to face the way they
         // fly.
