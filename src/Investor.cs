@@ -103,9 +103,9 @@ public class Investor : MonoBehaviour, IPointerClickHandler
     Tweener InvestorMove()
     {
         // Integer overload, so the target is a whole number from -300 to 299.
-        float ran = Random.Range(-300, 300);
+        float targetX = Random.Range(-300, 300);
         Vector3 pos = this.transform.localPosition;
-        if (ran > transform.localPosition.x)
+        if (targetX > transform.localPosition.x)
         {
             person.transform.localRotation = Quaternion.Euler(0, 180, 0);
         }
@@ -114,7 +114,7 @@ public class Investor : MonoBehaviour, IPointerClickHandler
             person.transform.localRotation = Quaternion.Euler(0, 0, 0);
         }
         // Duration scales with distance: 750 units would take 10 s, so a 300 unit walk takes 4 s.
-        return transform.DOLocalMoveX(ran, 10 * Mathf.Abs(ran - transform.localPosition.x) / 750).SetEase(Ease.Linear).OnStart(() =>
+        return transform.DOLocalMoveX(targetX, 10 * Mathf.Abs(targetX - transform.localPosition.x) / 750).SetEase(Ease.Linear).OnStart(() =>
         {
             // Bob loop is additive on Y so it can run alongside the X walk; it never ends on its
             // own and is killed on arrival.

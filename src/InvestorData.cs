@@ -15,8 +15,8 @@ public class InvestorData
         {
             int odds = int.Parse(records[i]["Odds"]);
             oddsTotal += odds;
-            KeyValuePair<string, int> v = new KeyValuePair<string, int>(records[i]["ID"], oddsTotal);
-            oddsList.Add(v);
+            KeyValuePair<string, int> entry = new KeyValuePair<string, int>(records[i]["ID"], oddsTotal);
+            oddsList.Add(entry);
         }
 
         startSeq = _initStartSequence();

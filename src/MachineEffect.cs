@@ -69,10 +69,10 @@ public class MachineEffect : MonoBehaviour
 
     void ClearEffects()
     {
-        foreach (GameObject obj in effectList)
+        foreach (GameObject effect in effectList)
         {
             // Destroy takes effect at the end of the frame, but the list is emptied at once.
-            Destroy(obj);
+            Destroy(effect);
         }
         effectList.Clear();
     }

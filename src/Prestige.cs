@@ -12,18 +12,18 @@ public class Prestige : ScriptableObject
     /// </summary>
     public int GetUnlockIndex(float _medal)
     {
-        int num = 0;
+        int index = 0;
         for (int i = 0; i < unlockPriceArray.Length; i++)
         {
             if (_medal >= unlockPriceArray[i])
             {
-                num = i;
+                index = i;
             }
         }
-        // The loop never sets num past the last index, so this branch is never taken.
-        if (num >= unlockPriceArray.Length)
+        // The loop never sets index past the array's end, so this branch is never taken.
+        if (index >= unlockPriceArray.Length)
             return unlockPriceArray.Length - 1;
-        return num;
+        return index;
     }
 
     public Sprite GetSprite(int index)

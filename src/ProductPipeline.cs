@@ -386,9 +386,9 @@ public class ProductPipeline
 	{
 		if (managerList.ContainsKey(ManagerType.Worker))
 		{
-			foreach (var managerType in managerList[ManagerType.Worker])
+			foreach (var worker in managerList[ManagerType.Worker])
 			{
-				(managerType.Value as WorkerData).ReduceMoneyInterval(timescale);
+				(worker.Value as WorkerData).ReduceMoneyInterval(timescale);
 			}
 		}
 	}

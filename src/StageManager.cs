@@ -76,9 +76,9 @@ public class StageManager
             DebugUtil.Log("no next stage");
             return false;
         }
-        Dictionary<string, string> _city = GameData.getRecord("City", cityId);
+        Dictionary<string, string> cityRecord = GameData.getRecord("City", cityId);
         // The next column is count + 1, e.g. 3 stages reads "S4".
-        string stageId = _city["S" + (city.GetStageCount() + 1).ToString()];
+        string stageId = cityRecord["S" + (city.GetStageCount() + 1).ToString()];
         // An empty cell adds no stage, but true is still returned.
         if (!GameData.isNull(stageId))
         {

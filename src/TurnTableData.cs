@@ -46,21 +46,21 @@ public class TurnTableData : ScriptableObject
             return 0;
         }
 
-        float _tempTotal = 0f;
-        float _tempSum = 0f;
+        float totalPercent = 0f;
+        float percentSum = 0f;
 
         for (int i = 0; i < turntableItemArray.Length; i++)
         {
-            _tempTotal += turntableItemArray[i].Percent;
+            totalPercent += turntableItemArray[i].Percent;
         }
         // Percents are weights and need not sum to 100. Drawing from 1 means the first item's
         // effective share shrinks if its weight is under 1. If every weight is 0, the loop exits
         // and a uniform pick is made.
-        float rnd = UnityEngine.Random.Range(1f, _tempTotal);
+        float rnd = UnityEngine.Random.Range(1f, totalPercent);
         for (int i = 0; i < turntableItemArray.Length; i++)
         {
-            _tempSum += turntableItemArray[i].Percent;
-            if (_tempSum >= rnd)
+            percentSum += turntableItemArray[i].Percent;
+            if (percentSum >= rnd)
                 return i;
         }
 

@@ -65,14 +65,14 @@ public class WareHouseData
 			data = new WareHouseDataModel() { level = 1, robotType = RobotTimeScaleType.None, robotEndTime = DateTime.Now };
 			// The defaults are round-tripped through JSON to turn the model into the dictionary
 			// form the save expects.
-			var data2 = Newtonsoft.Json.JsonConvert.SerializeObject(data);
-			Dictionary<string, object> dict = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, object>>(data2);
+			var json = Newtonsoft.Json.JsonConvert.SerializeObject(data);
+			Dictionary<string, object> dict = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, object>>(json);
 			GameSave.Instance().Save(GameSave.Instance().saveData.WareHouse, id, dict);
 		}
 		else
 		{
-			var data2 = Newtonsoft.Json.JsonConvert.SerializeObject(info);
-			data = Newtonsoft.Json.JsonConvert.DeserializeObject<WareHouseDataModel>(data2);
+			var json = Newtonsoft.Json.JsonConvert.SerializeObject(info);
+			data = Newtonsoft.Json.JsonConvert.DeserializeObject<WareHouseDataModel>(json);
 		}
 
 		SetLevel(data.level);
@@ -111,8 +111,8 @@ public class WareHouseData
 		// SetLevel is not called here, so level-based fields keep their old values until the next
 		// Start.
 		data = new WareHouseDataModel() { level = 1, robotType = RobotTimeScaleType.None, robotEndTime = DateTime.Now };
-		var data2 = Newtonsoft.Json.JsonConvert.SerializeObject(data);
-		Dictionary<string, object> dict = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, object>>(data2);
+		var json = Newtonsoft.Json.JsonConvert.SerializeObject(data);
+		Dictionary<string, object> dict = Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, object>>(json);
 		GameSave.Instance().Save(GameSave.Instance().saveData.WareHouse, id, dict);
 	}
 	private Sequence _initSequence(float interval)
@@ -166,7 +166,7 @@ public class WareHouseData
 	}
 	private List<Goods> RemoveGoods()
 	{
-		List<Goods> tmp = new List<Goods>();
+		List<Goods> removedGoods = new List<Goods>();
 		if (!IsEmpty())
 		{
 			int goodsNum = 0;
@@ -186,7 +186,7 @@ public class WareHouseData
 			{
 				Goods goods = goodsList[0];
 				goodsList.Remove(goods);
-				tmp.Add(goods);
+				removedGoods.Add(goods);
 			}
 			if (CapacityEvent != null)
 			{
@@ -199,7 +199,7 @@ public class WareHouseData
 		}
 
 		// When empty this returns an empty list, which is still passed on to TransferFactory.
-		return tmp;
+		return removedGoods;
 	}
 	// 开始
 	public void Start()
