@@ -205,15 +205,15 @@ public class ProductFactory : MonoBehaviour
 
         for (int i = 1; i <= int.Parse(tmpl["SubLevel"]); i++)
         {
-            Dictionary<int, Vector3> temp = new Dictionary<int, Vector3>();
+            Dictionary<int, Vector3> row = new Dictionary<int, Vector3>();
 
             for (int j = 1; j <= i; j++)
             {
-                temp.Add(j, BattleConfig.goodsPosList[key]);
+                row.Add(j, BattleConfig.goodsPosList[key]);
                 key++;
             }
 
-            productPos.Add(i, temp);
+            productPos.Add(i, row);
         }
     }
 
@@ -395,8 +395,8 @@ public class ProductFactory : MonoBehaviour
 
     private void StartInputPipeline()
     {
-        Sequence seq1 = DOTween.Sequence();
-        seq1.AppendCallback(() =>
+        Sequence seq = DOTween.Sequence();
+        seq.AppendCallback(() =>
         {
             Transform material = materialPool.Spawn("Material");
 
@@ -412,8 +412,8 @@ public class ProductFactory : MonoBehaviour
             });
 
         });
-        seq1.AppendInterval(1.5f);
-        seq1.SetLoops(-1);
+        seq.AppendInterval(1.5f);
+        seq.SetLoops(-1);
     }
 
     private void StartOutputPipeline()
@@ -696,9 +696,9 @@ public class ProductFactory : MonoBehaviour
 
         factoryLevelUpIcon.GetComponent<Image>().DOComplete();
 
-        Vector3 originInitPosY = factoryLevelUpIcon.localPosition;
+        Vector3 originPos = factoryLevelUpIcon.localPosition;
 
-        factoryLevelUpIcon.localPosition = new Vector3(originInitPosY.x, -35, originInitPosY.z);
+        factoryLevelUpIcon.localPosition = new Vector3(originPos.x, -35, originPos.z);
 
         factoryLevelUpIcon.GetComponent<Image>().color = new Color(1, 1, 1, 1);
 
@@ -810,11 +810,11 @@ public class ProductFactory : MonoBehaviour
     {
         int count = 3;
 
-        string temp = LanguageUtil.getDes("8");
+        string fullText = LanguageUtil.getDes("8");
 
         while (count >= 0)
         {
-            buildingText.text = temp.Substring(0, temp.Length - count);
+            buildingText.text = fullText.Substring(0, fullText.Length - count);
 
             count--;
 
@@ -1022,15 +1022,15 @@ public class ProductFactory : MonoBehaviour
 
     private GameObject DropMoney(Vector3 pos, int times, float moneyRate, int k)
     {
-        GameObject tmpInst = UIAnimationUtil.AddAni("DropMoney", innerUI);
+        GameObject moneyGo = UIAnimationUtil.AddAni("DropMoney", innerUI);
 
-        tmpInst.GetComponent<DropMoney>().InitCallback(AddDropMoney, moneyRate);
+        moneyGo.GetComponent<DropMoney>().InitCallback(AddDropMoney, moneyRate);
 
-        tmpInst.transform.localPosition = new Vector3(pos.x, pos.y);
+        moneyGo.transform.localPosition = new Vector3(pos.x, pos.y);
 
-        tmpInst.transform.DOBlendableLocalMoveBy(new Vector3((80 * (k - 1)), 0, 0), 0.1f);
+        moneyGo.transform.DOBlendableLocalMoveBy(new Vector3((80 * (k - 1)), 0, 0), 0.1f);
 
-        return tmpInst;
+        return moneyGo;
     }
 
     private void AddDropMoney(Vector3 pos, float moneyRate)
