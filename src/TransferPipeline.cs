@@ -125,14 +125,14 @@ public class TransferPipeline
         if (!IsEmpty())
         {
             int removeNum;
-            int randomId = RandomGoods();
-            if(goodsList.Count < randomId)
+            int randomCount = RandomGoods();
+            if(goodsList.Count < randomCount)
             {
                 removeNum = goodsList.Count;
             }
             else
             {
-                removeNum = randomId;
+                removeNum = randomCount;
             }
             for (int i = 0; i < removeNum; i++)
             {
