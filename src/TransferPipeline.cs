@@ -49,7 +49,7 @@ public class TransferPipeline
 
     void _setData(int level)
     {
-        Dictionary<string, string> record = (Dictionary<string, string>)GameData.getRecord("TransferPipeline", level.ToString());
+        Dictionary<string, string> record = GameData.getRecord("TransferPipeline", level.ToString());
         _interval = 1.0f / float.Parse(record["Interval"]);
         _capacity = int.Parse(record["Capacity"]);
         _priceRate = float.Parse(record["PriceRate"]);
@@ -125,14 +125,14 @@ public class TransferPipeline
         if (!IsEmpty())
         {
             int removeNum;
-            int randomId = RandomGoods();
-            if(goodsList.Count < randomId)
+            int randomCount = RandomGoods();
+            if(goodsList.Count < randomCount)
             {
                 removeNum = goodsList.Count;
             }
             else
             {
-                removeNum = randomId;
+                removeNum = randomCount;
             }
             for (int i = 0; i < removeNum; i++)
             {
@@ -180,7 +180,7 @@ public class TransferPipeline
         {
             //提示传送带已满
             Debug.Log("transfer pipeline is full!!!");
-            GuideLogic.ShowGuidePanel(5);
+            GuideLogic.ShowGuidePanel(GuideIndex.Transfer);
             return true;
         }
         return false;
