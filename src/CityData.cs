@@ -414,7 +414,7 @@ public class CityData
 
     public double GetMoneyPerSec()
     {
-        double totalMoney = 0;
+        double moneyPerSec = 0;
         for (int i = 0; i < _stageList.Count; i++)
         {
             ProductPipeline stage = _stageList[i];
@@ -423,10 +423,10 @@ public class CityData
                 // Only stages above level 0 earn. Income per second is price × childLevel /
                 // interval; for example, price 10, childLevel 3 and a 2 s interval give 15 per
                 // second.
-                totalMoney += stage.GetProducePrice() * stage.childLevel / stage.GetProductInterval();
+                moneyPerSec += stage.GetProducePrice() * stage.childLevel / stage.GetProductInterval();
             }
         }
-        return totalMoney;
+        return moneyPerSec;
     }
 
     //离线收益
@@ -439,12 +439,12 @@ public class CityData
             // × 5 × 0.1 = 3600, or 4320 with the VIP factor of 1.2.
             offlineTime = BattleConfig.maxOfflineTime;
         }
-        float y = 1.0f;
+        float vipFactor = 1.0f;
         if (Player.Instance().VIP)
         {
-            y = 1.2f;
+            vipFactor = 1.2f;
         }
-        return GetMoneyPerSec() * offlineTime * BattleConfig.offlineParam * y;
+        return GetMoneyPerSec() * offlineTime * BattleConfig.offlineParam * vipFactor;
     }
 
     public bool IsOfflineAwardReady()
