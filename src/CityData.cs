@@ -324,8 +324,7 @@ public class CityData
     public bool HasUnlockAllStage()
     {
         // Ten stages added, locked or not, count as all unlocked.
-        bool result = _stageList.Count >= 10;
-        return result;
+        return _stageList.Count >= 10;
     }
     //获取产品对象
     public ProductPipeline GetStage(int index)

@@ -171,8 +171,7 @@ public class CityManager
 
     public bool IsUnlockNewCity()
     {
-        int n = _cityDic.Count;
-        for (int i = 1; i <= n; i++)
+        for (int i = 1; i <= _cityDic.Count; i++)
         {
             // True if another city still has only one stage.
             if (i.ToString() != SelectedCity && GetCity(i.ToString()).GetStageCount() == 1)
