@@ -458,7 +458,7 @@ public class CityData
     }
 
     //秘书收益
-    public double GetInverstorMoney()
+    public double GetInvestorMoney()
     {
         // Investor income is per-second income × 0.1 × investorAwardTime.
         return GetMoneyPerSec() * BattleConfig.offlineParam * InvestorConfig.investorAwardTime;

@@ -17,6 +17,6 @@ public struct VectorConfig
     public static Vector3 prestigePanel_Underframe_Position = new Vector3(0, -1300, 0);
     public static Vector2 warningPanel_CancelBtn_Position = new Vector2(150f, -95f);
     public static Vector2 warningPanel_CancelBtn_MovePosition = new Vector2(0, -95f);
-    public static Vector2 ainmation_Diamond_MovePosition = new Vector2(155f, 620f);
-    public static Vector2 ainmation_Medal_MovePosition = new Vector2(155f, -592f);
+    public static Vector2 animation_Diamond_MovePosition = new Vector2(155f, 620f);
+    public static Vector2 animation_Medal_MovePosition = new Vector2(155f, -592f);
 }

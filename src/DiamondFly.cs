@@ -36,7 +36,7 @@ public class DiamondFly : BaseEffect
             Image diamondimage = diamond.GetComponent<Image>();
             diamondimage.sprite = diamondIcon;
             diamondimage.SetNativeSize();
-            Tween diamondAnimatiom = diamond.DOLocalMove(VectorConfig.ainmation_Diamond_MovePosition,
+            Tween diamondAnimatiom = diamond.DOLocalMove(VectorConfig.animation_Diamond_MovePosition,
                 Random.Range(0.5f, 1.5f)).OnComplete(() => 
                 {
                     // Avoids a second despawn when the pool has already reclaimed this instance.

@@ -33,7 +33,7 @@ public class LocalizationManager
     public void LoadLanguageImage()
     {
         //加载Sprite
-        ResManager.LoadLangauge();
+        ResManager.LoadLanguage();
     }
 
     /// <summary>
@@ -71,7 +71,7 @@ public class LocalizationManager
     /// <returns></returns>
     public Sprite GetSprite(string name)
     {
-        return ResManager.LoadLangaugeSprite(name);
+        return ResManager.LoadLanguageSprite(name);
     }
 
     /// <summary>

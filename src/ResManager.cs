@@ -51,7 +51,7 @@ public static class ResManager
 
     public static SpriteAtlas titleAtlas;
 
-    public static SpriteAtlas langaugeAtlas;
+    public static SpriteAtlas languageAtlas;
 
     //资源分配-员工
     public static void LoadPeople()
@@ -254,15 +254,15 @@ public static class ResManager
         titleAtlas = Resources.Load<SpriteAtlas>("SpriteAtlas/Titles");
     }
 
-    public static void LoadLangauge()
+    public static void LoadLanguage()
     {
         // Atlas is chosen by the saved language name, so a language without a matching atlas
-        // folder leaves langaugeAtlas null.
-        langaugeAtlas = Resources.Load<SpriteAtlas>("SpriteAtlas/Language/"+GameSave.Instance().saveData.Language);
+        // folder leaves languageAtlas null.
+        languageAtlas = Resources.Load<SpriteAtlas>("SpriteAtlas/Language/"+GameSave.Instance().saveData.Language);
     }
 
-    public static Sprite LoadLangaugeSprite(string name)
+    public static Sprite LoadLanguageSprite(string name)
     {
-        return langaugeAtlas.GetSprite(name);
+        return languageAtlas.GetSprite(name);
     }
 }
