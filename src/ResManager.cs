@@ -77,7 +77,7 @@ public static class ResManager
     {
         //UI
         List<Dictionary<string, string>> productPipelineDataList = GameData.getRecords("ProductPipeline");
-        SpriteAtlas atlasUI = Resources.Load<SpriteAtlas>("SpriteAtlas/Materials");
+        SpriteAtlas atlasMaterials = Resources.Load<SpriteAtlas>("SpriteAtlas/Materials");
         for (int i = 0; i < productPipelineDataList.Count; i++)
         {
             Dictionary<string, string> item = productPipelineDataList[i];
@@ -90,12 +90,12 @@ public static class ResManager
                 // already present, unlike the rest of the loaders.
                 if (!materialsRes.ContainsKey(material + j))
                 {
-                    materialsRes.Add(material + j, atlasUI.GetSprite(material + j));
+                    materialsRes.Add(material + j, atlasMaterials.GetSprite(material + j));
                 }
             }
             if (!masksRes.ContainsKey(unlockMask))
             {
-                masksRes.Add(unlockMask, atlasUI.GetSprite(unlockMask));
+                masksRes.Add(unlockMask, atlasMaterials.GetSprite(unlockMask));
             }
         }
 
@@ -104,19 +104,19 @@ public static class ResManager
         // Six factory slots, each with its box and machine sprite.
         for (int i = 1; i <= 6; i++)
         {
-            string str = "Box" + i;
-            boxesRes.Add(str, atlasFactory.GetSprite(str));
+            string boxName = "Box" + i;
+            boxesRes.Add(boxName, atlasFactory.GetSprite(boxName));
 
-            string str2 = "Machine" + i;
-            machinesRes.Add(str2, atlasFactory.GetSprite(str2));
+            string machineName = "Machine" + i;
+            machinesRes.Add(machineName, atlasFactory.GetSprite(machineName));
         }
 
         // Starts at 0, so backgrounds are bg0 to bg6, seven in all, one more than boxes and
         // machines.
         for (int j = 0; j <= 6; j++)
         {
-            string str3 = "bg" + j;
-            backgroundsRes.Add(str3, atlasFactory.GetSprite(str3));
+            string bgName = "bg" + j;
+            backgroundsRes.Add(bgName, atlasFactory.GetSprite(bgName));
         }
     }
 
@@ -145,28 +145,28 @@ public static class ResManager
         SpriteAtlas atlas = Resources.Load<SpriteAtlas>("SpriteAtlas/Workers");
         for (int i = 1; i <= 14; i++)
         {
-            string str = "Worker" + i;
-            workerRes.Add(str, atlas.GetSprite(str));
+            string bodyName = "Worker" + i;
+            workerRes.Add(bodyName, atlas.GetSprite(bodyName));
 
-            string str2 = "WorkerHead" + i;
-            workerRes.Add(str2, atlas.GetSprite(str2));
+            string headName = "WorkerHead" + i;
+            workerRes.Add(headName, atlas.GetSprite(headName));
 
-            string str3 = "WorkerSmallHead" + i;
-            workerRes.Add(str3, atlas.GetSprite(str3));
+            string smallHeadName = "WorkerSmallHead" + i;
+            workerRes.Add(smallHeadName, atlas.GetSprite(smallHeadName));
         }
 
-        SpriteAtlas atlas2 = Resources.Load<SpriteAtlas>("SpriteAtlas/Directors");
+        SpriteAtlas directorAtlas = Resources.Load<SpriteAtlas>("SpriteAtlas/Directors");
         // Director sprites also go into workerRes, not directorRes, so callers look them up there.
         for (int i = 1; i <= 12; i++)
         {
-            string str = "Director" + i;
-            workerRes.Add(str, atlas2.GetSprite(str));
+            string bodyName = "Director" + i;
+            workerRes.Add(bodyName, directorAtlas.GetSprite(bodyName));
 
-            string str2 = "DirectorHead" + i;
-            workerRes.Add(str2, atlas2.GetSprite(str2));
+            string headName = "DirectorHead" + i;
+            workerRes.Add(headName, directorAtlas.GetSprite(headName));
 
-            string str3 = "DirectorSmallHead" + i;
-            workerRes.Add(str3, atlas2.GetSprite(str3));
+            string smallHeadName = "DirectorSmallHead" + i;
+            workerRes.Add(smallHeadName, directorAtlas.GetSprite(smallHeadName));
         }
 
         for (int i = 1; i <= 4; i++)
