@@ -162,8 +162,8 @@ public class GameSave
 
         // The city count is the larger of the old unlocked count and one city per 10 products. For
         // example, 23 products gives 3 cities, even if the old save said 2.
-        int unlockSceneQuantity = Mathf.FloorToInt((float)oldData.UnlockSceneQuantity);
-        int productSceneQuantity = Mathf.CeilToInt((float)oldData.ProductList.Count / 10f);
+        int unlockSceneQuantity = Mathf.FloorToInt(oldData.UnlockSceneQuantity);
+        int productSceneQuantity = Mathf.CeilToInt(oldData.ProductList.Count / 10f);
         unlockSceneQuantity = Mathf.Max(unlockSceneQuantity, productSceneQuantity);
         Dictionary<string, Dictionary<string, object>> tempCity = new Dictionary<string, Dictionary<string, object>>();
         Dictionary<string, Dictionary<string, object>> tempWareHouse = new Dictionary<string, Dictionary<string, object>>();
