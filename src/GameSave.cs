@@ -114,8 +114,7 @@ public class GameSave
         saveData.WorkerList = oldData.WorkerList;
         saveData.DirectorList = oldData.DirectorList;
         saveData.Diamond = oldData.Diamond;
-        // Bought medals merge into the one total. For example, 30 + 12 gives 40 + 12 = 52... more
-        // simply, 40 earned plus 12 bought gives 52.
+        // Bought medals merge into the one total. For example, 40 earned plus 12 bought gives 52.
         saveData.Medal = oldData.Medal + oldData.BuyMedal;
         saveData.CurrentCity = "1";
         saveData.FirstLogin = oldData.FirstLogin;
