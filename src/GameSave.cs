@@ -145,12 +145,12 @@ public class GameSave
         // This converts a fraction to purchases of 0.01 above the base 0.01. For example, 0.05
         // becomes 4.
         float bonusPerFame = Mathf.RoundToInt(oldData.BounsPerFame / 0.01f) - 1;
-        Dictionary<string, float> tempDic2 = new Dictionary<string, float>()
+        Dictionary<string, float> bonusItem = new Dictionary<string, float>()
         {
             {"BonusPerFame", bonusPerFame}
         };
         // Shop key "10" holds the bonus, in place of an entry that an old shop key produced there.
-        tempShopList["10"] = tempDic2;
+        tempShopList["10"] = bonusItem;
         saveData.ShopList = tempShopList;
         Dictionary<string, object> globalDic = new Dictionary<string, object>();
         globalDic.Add("totalMoney", oldData.AllTotalMoney);

@@ -90,8 +90,8 @@ public class LocalizationManager
     /// <returns></returns>
     public string getDes(string languageId)
     {
-        Dictionary<string, string> task = GameData.getRecord("Language", languageId);
-        return task[GameSave.Instance().saveData.Language];
+        Dictionary<string, string> record = GameData.getRecord("Language", languageId);
+        return record[GameSave.Instance().saveData.Language];
     }
 
     /// <summary>

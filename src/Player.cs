@@ -142,16 +142,16 @@ public class Player
     {
         // The base is 1.0, and shop items 5 to 8 each add WarehouseMoney × Rate. For example, 2 ×
         // 0.5 raises it to 2.0.
-        float _value = 100 * .01f;
+        float moneyRate = 100 * .01f;
         for (int i = 5; i <= 8; i++)
         {
             Dictionary<string, float> shopItem = new Dictionary<string, float>();
             if (shopList.TryGetValue(i.ToString(), out shopItem))
             {
-                _value += shopItem["WarehouseMoney"] * shopItem["Rate"];
+                moneyRate += shopItem["WarehouseMoney"] * shopItem["Rate"];
             }
         }
-        return _value;
+        return moneyRate;
     }
 
     // 设置产品价格比率
