@@ -59,8 +59,7 @@ public class GameSave
 
     private void InitFile()
     {
-        string saveDir = string.Empty;
-        saveDir = Application.persistentDataPath + "/GameSave";
+        string saveDir = Application.persistentDataPath + "/GameSave";
         CreateDirectory(saveDir);
         string oldPath = saveDir + "/save.json";
         string newPath = saveDir + "/newsave.json";
