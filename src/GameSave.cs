@@ -59,8 +59,7 @@ public class GameSave
 
     private void InitFile()
     {
-        string saveDir = string.Empty;
-        saveDir = Application.persistentDataPath + "/GameSave";
+        string saveDir = Application.persistentDataPath + "/GameSave";
         CreateDirectory(saveDir);
         string oldPath = saveDir + "/save.json";
         string newPath = saveDir + "/newsave.json";
@@ -114,8 +113,7 @@ public class GameSave
         saveData.WorkerList = oldData.WorkerList;
         saveData.DirectorList = oldData.DirectorList;
         saveData.Diamond = oldData.Diamond;
-        // Bought medals merge into the one total. For example, 30 + 12 gives 40 + 12 = 52... more
-        // simply, 40 earned plus 12 bought gives 52.
+        // Bought medals merge into the one total. For example, 40 earned plus 12 bought gives 52.
         saveData.Medal = oldData.Medal + oldData.BuyMedal;
         saveData.CurrentCity = "1";
         saveData.FirstLogin = oldData.FirstLogin;
@@ -146,12 +144,12 @@ public class GameSave
         // This converts a fraction to purchases of 0.01 above the base 0.01. For example, 0.05
         // becomes 4.
         float bonusPerFame = Mathf.RoundToInt(oldData.BounsPerFame / 0.01f) - 1;
-        Dictionary<string, float> tempDic2 = new Dictionary<string, float>()
+        Dictionary<string, float> bonusItem = new Dictionary<string, float>()
         {
             {"BonusPerFame", bonusPerFame}
         };
         // Shop key "10" holds the bonus, in place of an entry that an old shop key produced there.
-        tempShopList["10"] = tempDic2;
+        tempShopList["10"] = bonusItem;
         saveData.ShopList = tempShopList;
         Dictionary<string, object> globalDic = new Dictionary<string, object>();
         globalDic.Add("totalMoney", oldData.AllTotalMoney);
@@ -162,8 +160,8 @@ public class GameSave
 
         // The city count is the larger of the old unlocked count and one city per 10 products. For
         // example, 23 products gives 3 cities, even if the old save said 2.
-        int unlockSceneQuantity = Mathf.FloorToInt((float)oldData.UnlockSceneQuantity);
-        int productSceneQuantity = Mathf.CeilToInt((float)oldData.ProductList.Count / 10f);
+        int unlockSceneQuantity = Mathf.FloorToInt(oldData.UnlockSceneQuantity);
+        int productSceneQuantity = Mathf.CeilToInt(oldData.ProductList.Count / 10f);
         unlockSceneQuantity = Mathf.Max(unlockSceneQuantity, productSceneQuantity);
         Dictionary<string, Dictionary<string, object>> tempCity = new Dictionary<string, Dictionary<string, object>>();
         Dictionary<string, Dictionary<string, object>> tempWareHouse = new Dictionary<string, Dictionary<string, object>>();

@@ -33,7 +33,7 @@ public class LocalizationManager
     public void LoadLanguageImage()
     {
         //加载Sprite
-        ResManager.LoadLangauge();
+        ResManager.LoadLanguage();
     }
 
     /// <summary>
@@ -71,7 +71,7 @@ public class LocalizationManager
     /// <returns></returns>
     public Sprite GetSprite(string name)
     {
-        return ResManager.LoadLangaugeSprite(name);
+        return ResManager.LoadLanguageSprite(name);
     }
 
     /// <summary>
@@ -90,8 +90,8 @@ public class LocalizationManager
     /// <returns></returns>
     public string getDes(string languageId)
     {
-        Dictionary<string, string> task = GameData.getRecord("Language", languageId);
-        return task[GameSave.Instance().saveData.Language];
+        Dictionary<string, string> record = GameData.getRecord("Language", languageId);
+        return record[GameSave.Instance().saveData.Language];
     }
 
     /// <summary>
