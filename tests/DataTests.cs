@@ -4,7 +4,7 @@ using Xunit;
 
 /// <summary>
 /// The shipped tables, read through GameData as the game reads them, hold the shapes its code
-/// relies on, so that a data slip fails here and not in a job.
+/// relies on, so that a data slip fails here and not in play.
 /// </summary>
 public class DataTests
 {

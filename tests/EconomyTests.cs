@@ -6,7 +6,7 @@ using Xunit;
 
 /// <summary>
 /// Production and payout, unlocking, upgrading and advancing stages, level-ups and the rate-the-app
-/// prompt (issue 10, jobs 1-4 and 10), and the ProductPipeline and UIManager items of issue 5.
+/// prompt, and the production pipeline and panel manager they rest on.
 /// </summary>
 public class EconomyTests
 {
